@@ -1,0 +1,28 @@
+using System;
+using System.Collections.Generic;
+
+namespace SongsOfConquest {
+    public static class ByteExtensions {
+        /// <summary>
+        /// Splits into consecutive copies of at most chunkSize bytes, in order. For example, 10
+        /// bytes with chunkSize 4 give chunks of 4, 4 and 2. An empty array gives an empty list.
+        /// </summary>
+        public static IList<byte[]> SplitIntoChunks(this byte[] toSplit, int chunkSize) {
+            int bytesCount = toSplit.Length;
+            int result = (int) Math.Ceiling((float) bytesCount / chunkSize);
+            var output = new List<byte[]>(result);
+            int remainingLength = bytesCount;
+            for (int chunkIndex = 0; chunkIndex < result; chunkIndex++) {
+                int toCopy = Math.Min(remainingLength, chunkSize);
+                // Every earlier chunk was full, so each chunk starts at a multiple of chunkSize.
+                int toOffset = chunkSize * chunkIndex;
+                var outputAsArray = new byte[toCopy];
+                Array.Copy(toSplit, toOffset, outputAsArray, 0, toCopy);
+                output.Add(outputAsArray);
+                remainingLength -= toCopy;
+            }
+
+            return output;
+        }
+    }
+}

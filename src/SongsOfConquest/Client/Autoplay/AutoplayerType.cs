@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client.Autoplay
+{
+    public enum AutoplayerType
+    {
+        None,
+        HotseatBattle,
+        HotseatAdventure,
+    }
+}

@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client
+{
+    public enum BattleLogSettings
+    {
+        AutoHide,
+        AlwaysShow,
+        AlwaysHide
+    }
+}

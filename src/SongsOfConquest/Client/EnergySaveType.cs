@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client
+{
+    public enum EnergySaveType
+    {
+        Off,
+        On,
+        Aggressive
+    }
+}

@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client
+{
+    public interface ISystemPopupCanvas
+    {
+        void Show();
+
+        void Hide();
+    }
+}

@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client.InputManagement
+{
+    public enum GamepadControl
+    {
+        LeftStick,
+        RightStick,
+        Dpad
+    }
+}

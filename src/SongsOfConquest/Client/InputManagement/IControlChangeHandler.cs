@@ -1,0 +1,7 @@
+namespace SongsOfConquest.Client.InputManagement
+{
+    public interface IControlChangeHandler
+    {
+        void OnControlsChanged(IInputManager inputManager);
+    }
+}

@@ -1,0 +1,8 @@
+namespace SongsOfConquest.Client.InputManagement
+{
+    public enum InputMode
+    {
+        KeyboardMouse,
+        Gamepad
+    }
+}

@@ -1,0 +1,11 @@
+namespace SongsOfConquest.Client.InputManagement
+{
+    public enum InputSource
+    {
+        Unknown,
+        Keyboard,
+        Mouse,
+        Gamepad,
+        Touchscreen
+    }
+}

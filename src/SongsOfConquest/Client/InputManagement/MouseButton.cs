@@ -1,0 +1,9 @@
+namespace SongsOfConquest.Client.InputManagement
+{
+    public enum MouseButton
+    {
+        Left,
+        Right,
+        Middle
+    }
+}

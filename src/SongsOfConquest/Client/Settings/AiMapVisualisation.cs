@@ -1,0 +1,8 @@
+namespace SongsOfConquest.Client.Settings
+{
+    //Type of visualisation of ai map data 
+    public enum AiMapVisualisation
+    {
+        ThreatMap
+    }
+}

@@ -1,0 +1,20 @@
+using UnityEngine;
+using Zenject;
+
+namespace SongsOfConquest.Client.UI
+{
+    [RequireComponent(typeof(GameObjectContext))]
+    public class GameObjectContextAutoInstaller : MonoBehaviour
+    {
+        /// <summary>
+        /// Collects every MonoInstaller below this object and runs the context in Awake, so
+        /// bindings exist before other components' Start.
+        /// </summary>
+        void Awake()
+        {
+            var gooc = GetComponent<GameObjectContext>();
+            gooc.Installers = GetComponentsInChildren<MonoInstaller>();
+            gooc.Run();
+        }
+    }
+}

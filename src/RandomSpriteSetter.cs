@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SongsOfConquest;
 using UnityEngine;
 
 public class RandomSpriteSetter : MonoBehaviour

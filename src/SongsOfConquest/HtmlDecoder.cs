@@ -14,7 +14,6 @@ namespace SongsOfConquest
         /// </summary>
         private static readonly Dictionary<string, string> Entities = new Dictionary<string, string>
         {
-            { "&amp;", "&" },
             { "&lt;", "<" },
             { "&gt;", ">" },
             { "&quot;", "\"" },
@@ -60,11 +59,12 @@ namespace SongsOfConquest
             { "&ccedil;", "ç" },
             { "&oslash;", "ø" },
             { "&szlig;", "ß" },
+            // Last, so that an entity it yields (as in "&amp;lt;") is not decoded again.
+            { "&amp;", "&" },
         };
 
         /// <summary>
-        /// Each entry replaces across the whole string in dictionary order, so an "&amp;amp;"
-        /// produced earlier can combine with following text and be decoded again by a later entry.
+        /// Each entry replaces across the whole string in dictionary order.
         /// </summary>
         public static string Decode(string text)
         {

@@ -135,7 +135,7 @@ namespace SongsOfConquest
             if (!(sequence is IList<T>))
                 listSequence = sequence.ToList();
 
-            return listSequence!.Random();
+            return listSequence![UnityEngine.Random.Range(0, listSequence.Count)];
         }
         
         /// <summary>

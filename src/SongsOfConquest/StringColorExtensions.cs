@@ -1,4 +1,4 @@
-using SongsOfConquest.Common.Utilities.ColorUtilities;
+using static SongsOfConquest.Common.Utilities.ColorUtilities;
 using UnityEngine;
 
 namespace SongsOfConquest

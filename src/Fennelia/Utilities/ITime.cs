@@ -1,0 +1,7 @@
+namespace Fennelia.Utilities
+{
+    public interface ITime
+    {
+        float DeltaTime { get; }
+    }
+}

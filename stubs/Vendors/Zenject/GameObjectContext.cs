@@ -1,0 +1,59 @@
+// Stand-in for Zenject.GameObjectContext: a sub-container for one GameObject hierarchy, filled by its MonoInstallers.
+using System.Collections.Generic;
+using UnityEngine;
+
+namespace Zenject
+{
+    public class GameObjectContext : MonoBehaviour
+    {
+        private DiContainer _parentContainer;
+
+        public IEnumerable<MonoInstaller> Installers { get; set; } = new MonoInstaller[0];
+
+        public DiContainer Container { get; private set; }
+
+        [Inject]
+        private void Construct(DiContainer parentContainer) => _parentContainer = parentContainer;
+
+        // Installs, injects the MonoBehaviours below (except those of nested contexts), then starts the lifecycle;
+        // the sub-container is disposed when this GameObject is destroyed.
+        public void Run()
+        {
+            if (Container != null)
+            {
+                return;
+            }
+            Container = new DiContainer(_parentContainer ?? ProjectContext.Instance?.Container ?? new DiContainer())
+            {
+                DefaultParent = transform,
+            };
+            foreach (MonoInstaller installer in Installers)
+            {
+                Container.Inject(installer);
+                installer.InstallBindings();
+            }
+            foreach (MonoBehaviour behaviour in GetComponentsInChildren<MonoBehaviour>(true))
+            {
+                if (behaviour != this && !(behaviour is MonoInstaller) && Owner(behaviour) == this)
+                {
+                    Container.Inject(behaviour);
+                }
+            }
+            gameObject.AddComponent<ContextKernel>().Boot(Container);
+        }
+
+        // The closest GameObjectContext on the component's GameObject or above it.
+        internal static GameObjectContext Owner(Component component)
+        {
+            for (Transform t = component.transform; t != null; t = t.parent)
+            {
+                var context = t.GetComponent<GameObjectContext>();
+                if (context != null)
+                {
+                    return context;
+                }
+            }
+            return null;
+        }
+    }
+}

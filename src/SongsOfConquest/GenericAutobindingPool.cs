@@ -4,6 +4,7 @@ using System.Linq;
 using System.Reflection;
 using Fennelia.ZenjectExtensions;
 using Zenject;
+using IPoolable = Fennelia.ZenjectExtensions.IPoolable;
 
 namespace SongsOfConquest
 {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using Calviren;
+using Bitwave;
 using UnityEngine;
 
 namespace SongsOfConquest
@@ -38,7 +38,7 @@ namespace SongsOfConquest
 
             // This hook is attached even when setup failed; messages it routes to Log then fail
             // inside Log's own catch and are dropped.
-            Calviren.Logger.InterceptHandler += HandleCalvirenLog;
+            Bitwave.Logger.InterceptHandler += HandleCalvirenLog;
         }
 
         /// <summary>
@@ -331,7 +331,7 @@ namespace SongsOfConquest
         {
             try
             {
-                Calviren.Logger.InterceptHandler -= HandleCalvirenLog;
+                Bitwave.Logger.InterceptHandler -= HandleCalvirenLog;
                 UnityEngine.Application.logMessageReceived -= HandleUnityLog;
             }
             catch (Exception)

@@ -1,4 +1,3 @@
-using SongsOfConquest.Misc.DebugScripts;
 using UnityEngine;
 using Zenject;
 

@@ -4,6 +4,7 @@ namespace SongsOfConquest.Client
     {
         AutoHide,
         AlwaysShow,
-        AlwaysHide
+        AlwaysHide,
+        ShowAbilitiesOnly
     }
 }

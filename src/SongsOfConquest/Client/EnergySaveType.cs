@@ -4,6 +4,8 @@ namespace SongsOfConquest.Client
     {
         Off,
         On,
-        Aggressive
+        Aggressive,
+        SaveOnBattle,
+        Low
     }
 }

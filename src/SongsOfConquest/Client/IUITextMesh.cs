@@ -5,6 +5,7 @@ using SongsOfConquest.Common.Localization;
 using System;
 using System.Text;
 using UnityEngine;
+using IPoolable = SongsOfConquest.Client.UI.IPoolable;
 
 namespace SongsOfConquest.Client
 {

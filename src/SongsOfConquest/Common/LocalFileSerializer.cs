@@ -149,7 +149,7 @@ namespace SongsOfConquest.Common
             return _jsonSerializer.ToJson(fileContainer);
         }
 
-        public async UniTask<FileInfo> GetFileInfo(FileSystemPath fileSystemPath, System.Threading.CancellationToken cancellationToken = default)
+        public async UniTask<Bitwave.Platform.FileInfo> GetFileInfo(FileSystemPath fileSystemPath, System.Threading.CancellationToken cancellationToken = default)
         {
             var fileInfo = await _fileSystemManager.GetFileInfo(fileSystemPath, cancellationToken);
             // Converts the file system's result into Bitwave.Platform.FileInfo, keeping only the

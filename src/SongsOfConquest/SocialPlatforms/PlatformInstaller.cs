@@ -93,8 +93,8 @@ namespace SongsOfConquest.SocialPlatforms
             // Prepare platform info that can be read by assets / systems without an explicit dependency.
             var platformTheory = Application.platform switch
             {
-                RuntimePlatform.OSXEditor => Platform.MacOS,
-                RuntimePlatform.OSXPlayer => Platform.MacOS,
+                RuntimePlatform.OSXEditor => Platform.Mac,
+                RuntimePlatform.OSXPlayer => Platform.Mac,
                 _ => Platform.Windows
             };
             // These defaults hold whenever Steam does not override them or the fallback platform

@@ -1,9 +1,8 @@
 using System;
 using System.Collections.Generic;
 using System.Threading;
-using Calviren.Platform;
-using Calviren.Platform.ModIO.Interface;
-using Calviren.Platform.Steam;
+using Bitwave.Platform;
+using Bitwave.Platform.Steam;
 using Cysharp.Threading.Tasks;
 using Fennelia.GameConfig;
 using UnityEngine;

@@ -5,7 +5,6 @@ using System.Threading;
 using Bitwave;
 using Bitwave.Platform;
 using Cysharp.Threading.Tasks;
-using Fennelia.Engine;
 using UnityEngine;
 using Zenject;
 

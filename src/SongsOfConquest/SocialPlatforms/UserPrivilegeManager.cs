@@ -2,8 +2,6 @@ using System;
 using System.Threading;
 using Bitwave.Platform;
 using Cysharp.Threading.Tasks;
-using Fennelia.Engine;
-using Fennelia.GlobalServices;
 using SongsOfConquest.Client;
 using SongsOfConquest.Client.InputManagement;
 using SongsOfConquest.Client.Settings;

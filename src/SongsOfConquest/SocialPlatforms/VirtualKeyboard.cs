@@ -3,7 +3,6 @@ using Bitwave.Platform;
 using Cysharp.Threading.Tasks;
 using SongsOfConquest.Client.UI;
 using SongsOfConquest.Client.InputManagement;
-using SongsOfConquest.Client.UI.Elements;
 
 namespace SongsOfConquest.SocialPlatforms
 {

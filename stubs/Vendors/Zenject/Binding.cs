@@ -25,7 +25,6 @@ namespace Zenject
         internal object Instance;
         internal Func<InjectContext, object> Method;
         internal UnityEngine.Object Prefab;
-        internal string GameObjectName;
         internal bool Cached;
         internal bool NonLazy;
         internal object Id;
@@ -45,7 +44,7 @@ namespace Zenject
             Concrete = concrete;
         }
 
-        public override string ToString() => (Concrete ?? Contracts.FirstOrDefault())?.Name;
+        public override string ToString() => Kind == BindingKind.Instance && Instance != null ? Instance.GetType().Name : Concrete?.Name;
     }
 
     // One binder for every chain: From… methods shape how values are made, the rest shape the binding.
@@ -108,12 +107,6 @@ namespace Zenject
         }
 
         public BindingSyntax FromNewComponentOnNewGameObject() => From(BindingKind.NewComponentOnNewGameObject);
-
-        public BindingSyntax WithGameObjectName(string name)
-        {
-            _target.GameObjectName = name;
-            return this;
-        }
 
         public BindingSyntax AsSingle() => Scope(true);
         public BindingSyntax AsCached() => Scope(true);

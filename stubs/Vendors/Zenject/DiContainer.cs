@@ -34,8 +34,6 @@ namespace Zenject
             _parent = parent;
         }
 
-        public DiContainer ParentContainer => _parent;
-
         // Where new GameObjects made by the container (prefabs, new components) are parented; null means the scene root.
         public Transform DefaultParent { get; set; }
 
@@ -86,9 +84,6 @@ namespace Zenject
 
         public object Resolve(Type contractType) => ResolveOrThrow(new InjectContext(this, null, contractType, null, false), null);
 
-        public TContract ResolveId<TContract>(object id) =>
-            (TContract)ResolveOrThrow(new InjectContext(this, null, typeof(TContract), id, false), null);
-
         // The bound value, or null/default when nothing is bound.
         public TContract TryResolve<TContract>()
         {
@@ -124,8 +119,7 @@ namespace Zenject
                 GameObject go = clone as GameObject ?? ((Component)clone).gameObject;
                 foreach (MonoBehaviour behaviour in go.GetComponentsInChildren<MonoBehaviour>(true))
                 {
-                    GameObjectContext owner = GameObjectContext.Owner(behaviour);
-                    if (owner == null || owner == behaviour)
+                    if (GameObjectContext.Owner(behaviour) == null)
                     {
                         Inject(behaviour);
                     }
@@ -144,9 +138,7 @@ namespace Zenject
         public T InstantiatePrefabForComponent<T>(Object prefab, Transform parentTransform) =>
             (T)(object)InstantiatePrefabForComponent(typeof(T), prefab, parentTransform);
 
-        public T InstantiateComponent<T>(GameObject gameObject) where T : Component => (T)InstantiateComponent(typeof(T), gameObject);
-
-        public Component InstantiateComponent(Type componentType, GameObject gameObject)
+        internal Component InstantiateComponent(Type componentType, GameObject gameObject)
         {
             Component component = gameObject.AddComponent(componentType);
             Inject(component);
@@ -327,7 +319,7 @@ namespace Zenject
                     value = InstantiatePrefabForComponent(b.Concrete, b.Prefab, null);
                     break;
                 case BindingKind.NewComponentOnNewGameObject:
-                    var go = new GameObject(b.GameObjectName ?? b.Concrete.Name);
+                    var go = new GameObject(b.Concrete.Name);
                     go.SetActive(false);
                     go.transform.SetParent(DefaultParent, false);
                     value = InstantiateComponent(b.Concrete, go);

@@ -8,14 +8,14 @@ namespace Zenject
     {
         private DiContainer _parentContainer;
 
-        public IEnumerable<MonoInstaller> Installers { get; set; } = new MonoInstaller[0];
+        public IEnumerable<MonoInstaller> Installers { get; set; } = System.Array.Empty<MonoInstaller>();
 
         public DiContainer Container { get; private set; }
 
         [Inject]
         private void Construct(DiContainer parentContainer) => _parentContainer = parentContainer;
 
-        // Installs, injects the MonoBehaviours below (except those of nested contexts), then starts the lifecycle;
+        // Installs, injects the MonoBehaviours below (nested contexts themselves, not their contents), then starts the lifecycle;
         // the sub-container is disposed when this GameObject is destroyed.
         public void Run()
         {
@@ -34,7 +34,7 @@ namespace Zenject
             }
             foreach (MonoBehaviour behaviour in GetComponentsInChildren<MonoBehaviour>(true))
             {
-                if (behaviour != this && !(behaviour is MonoInstaller) && Owner(behaviour) == this)
+                if (!(behaviour is MonoInstaller) && Owner(behaviour) == this)
                 {
                     Container.Inject(behaviour);
                 }
@@ -42,13 +42,13 @@ namespace Zenject
             gameObject.AddComponent<ContextKernel>().Boot(Container);
         }
 
-        // The closest GameObjectContext on the component's GameObject or above it.
+        // The closest GameObjectContext, other than the component itself, on its GameObject or above it.
         internal static GameObjectContext Owner(Component component)
         {
             for (Transform t = component.transform; t != null; t = t.parent)
             {
                 var context = t.GetComponent<GameObjectContext>();
-                if (context != null)
+                if (context != null && context != component)
                 {
                     return context;
                 }

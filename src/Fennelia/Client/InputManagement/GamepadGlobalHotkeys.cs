@@ -159,7 +159,7 @@ namespace Fennelia.Client.InputManagement
 
             var cycleToLanguage = Languages[cycleTo];
             // First throws if the localization handler has no definition for the chosen language.
-            var cycleToLanguageDefinition = _localizationHandler.GetAllLanguages().First(lang => lang.Language == cycleToLanguage);
+            var cycleToLanguageDefinition = _localizationHandler.GetAllLanguages(_clientSettings.Debug.ContentProfile).First(lang => lang.Language == cycleToLanguage);
             
             _localizationHandler.SetCurrentLanguage(cycleToLanguageDefinition);
         }

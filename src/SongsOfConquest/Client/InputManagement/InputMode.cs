@@ -3,6 +3,7 @@ namespace SongsOfConquest.Client.InputManagement
     public enum InputMode
     {
         KeyboardMouse,
-        Gamepad
+        Gamepad,
+        Touch
     }
 }

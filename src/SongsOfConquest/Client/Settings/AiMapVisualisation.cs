@@ -3,6 +3,7 @@ namespace SongsOfConquest.Client.Settings
     //Type of visualisation of ai map data 
     public enum AiMapVisualisation
     {
-        ThreatMap
+        ThreatMap,
+        Off
     }
 }

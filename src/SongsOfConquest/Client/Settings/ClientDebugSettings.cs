@@ -1,7 +1,5 @@
 namespace SongsOfConquest.Client.Settings
 {
-    using GameConfig.Cheats;
-    using Game.Battle;
     using Fennelia.Sound;
     using Fennelia.Utilities;
     using System;

@@ -143,7 +143,7 @@ namespace SongsOfConquest.Client.Settings
 
         public virtual GraphicsQuality GraphicsQuality
         {
-            get => (GraphicsQuality)_playerPrefs.GetInt("GraphicsQuality", (int)GraphicsQuality.Normal);
+            get => (GraphicsQuality)_playerPrefs.GetInt("GraphicsQuality", (int)GraphicsQuality.Medium);
             set
             {
                 _playerPrefs.SetInt("GraphicsQuality", (int)value);
@@ -505,7 +505,7 @@ namespace SongsOfConquest.Client.Settings
         /// </summary>
         public virtual UISize UISize
         {
-            get => (UISize)_playerPrefs.GetInt("UISize", (int)UISize.NormalHUD);
+            get => (UISize)_playerPrefs.GetInt("UISize", (int)UISize.Normal);
             set 
             { 
                 _playerPrefs.SetInt("UISize", (int)value);

@@ -1,8 +1,6 @@
 namespace SongsOfConquest.Client.Settings
 {
     using System;
-    using GameConfig.Cheats;
-    using Game.Battle;
     using Fennelia.Sound;
     using Fennelia.Utilities;
 

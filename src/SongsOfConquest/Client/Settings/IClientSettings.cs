@@ -1,7 +1,6 @@
 #region
 
 using System;
-using SongsOfConquest.Client.Menu.Settings.BattleLog;
 using Fennelia.Utilities;
 
 #endregion

@@ -113,8 +113,8 @@ namespace SongsOfConquest.Client.Settings
 
                             if (arg.StartsWith(_autoHotseatAdventureMapsArg))
                             {
-                                // If the argument lacks exactly one '=', the pair is null and a
-                                // null string reaches CreateArrayFromComma.
+                                // If the argument lacks exactly one '=', the pair is null and
+                                // no maps are set.
                                 _autoplayerAdventureMaps = CreateArrayFromComma(GetKeyValuePair(arg)?.Value);
                             }
                             else if (arg.StartsWith(_elastisearchHostKvpArg))
@@ -134,7 +134,7 @@ namespace SongsOfConquest.Client.Settings
         {
             // All spaces are removed before splitting, so " a, b" gives ["a","b"]. An empty value
             // gives one empty entry.
-            return value.Replace(" ", string.Empty).Split(',');
+            return value == null ? new string[] {} : value.Replace(" ", string.Empty).Split(',');
         }
 
         private (string Key, string Value)? GetKeyValuePair(string kvp)

@@ -1,6 +1,5 @@
 namespace SongsOfConquest.Client.Settings
 {
-    using GameConfig.Cheats;
     using UnityEngine.Scripting;
     using Fennelia.Utilities;
 

@@ -1,6 +1,5 @@
 namespace SongsOfConquest.Client.Settings
 {
-    using GameConfig.Cheats;
     using Fennelia.Cartography;
     using Fennelia.Cartography.Rendering;
     using UnityEngine.Scripting;
@@ -22,7 +21,7 @@ namespace SongsOfConquest.Client.Settings
             CartographyConstants.qualityDefault = CartographyQuality.Steamdeck;
         }
 
-        public override UISize UISize => (UISize)_playerPrefs.GetInt("UISize", (int)UISize.Large);
+        public override UISize UISize => (UISize)_playerPrefs.GetInt("UISize", (int)UISize.LargeHUD);
         public override bool EnableBloom => _playerPrefs.GetInt("EnableBloom", 0) == 1;
         public override bool EnableDOF => _playerPrefs.GetInt("EnableDOF", 1) == 1;
         public override bool UseVSync => _playerPrefs.GetInt("UseVSync", 0) == 1;

@@ -1,6 +1,5 @@
 namespace SongsOfConquest.Client.Settings
 {
-    using Grid;
     using UnityEngine.Scripting;
     using Fennelia.Utilities;
     using System;

@@ -2,7 +2,6 @@
 
 using System;
 using System.Collections.Generic;
-using SongsOfConquest.Client.Network;
 using UnityEngine.UI;
 
 #endregion

@@ -15,7 +15,7 @@ namespace SongsOfConquest.Client.UI
         public class SpriteMapping
         {
             public Sprite LocalizedSprite;
-            public LanguageType Language = LanguageType.English;
+            public LanguageId Language = LanguageId.English;
         }
         
         [SerializeField]

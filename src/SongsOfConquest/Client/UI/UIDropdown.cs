@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using Debug = SongsOfConquest.Common.Debug;
 
 // ReSharper disable once CheckNamespace
 namespace SongsOfConquest.Client.UI

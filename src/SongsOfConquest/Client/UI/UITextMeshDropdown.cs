@@ -12,7 +12,6 @@ using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Zenject;
-using Debug = SongsOfConquest.Common.Debug;
 
 namespace SongsOfConquest.Client.UI
 {

@@ -171,7 +171,7 @@ namespace SongsOfConquest.Common.Details
         {
             // In keyboard-and-mouse mode a mouse button takes precedence over the action. In other
             // modes, or when there is no button, the action's tag is used.
-            if (inputMode == InputManagement.InputMode.KeyboardAndMouse && _mouseButton != null)
+            if (inputMode == InputManagement.InputMode.KeyboardMouse && _mouseButton != null)
             {
                 return _mouseButton.Value switch
                 {

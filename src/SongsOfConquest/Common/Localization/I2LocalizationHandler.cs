@@ -354,10 +354,8 @@ namespace SongsOfConquest.Common.Localization
             
             _playerPrefs.SetString(CurrentLanguagePrefsKey, definition.LanguageCode);
 
-#pragma warning disable 618
-            Smart.Default.GetFormatterExtension<SmartFormat.Extensions.PluralLocalizationFormatter>().DefaultTwoLetterISOLanguageName = definition.GetCultureInfo().TwoLetterISOLanguageName;
-            Smart.Default.GetFormatterExtension<SmartFormat.Extensions.TimeFormatter>().DefaultTwoLetterISOLanguageName = definition.GetCultureInfo().TwoLetterISOLanguageName;
-#pragma warning restore 618
+            // SmartFormat 3 takes the plural and time language from the culture that each
+            // Smart.Format call passes as its provider.
             
             if (invokeHandler) {
                 OnLanguageChanged.SafeInvoke();

@@ -12,7 +12,7 @@ namespace SongsOfConquest.Common.Localization
     public class LanguageManifest : AbstractManifest<LanguageDefinition>, ILanguageManifest
     {
         [SerializeField] private MissingTranslationMethod _missingTranslationMethod;
-        [SerializeField] private LanguageType _missingTranslationLanguage = LanguageType.English;
+        [SerializeField] private LanguageId _missingTranslationLanguage = LanguageId.English;
 
         private List<ILanguageDefinition> _modLanguages = new List<ILanguageDefinition>();
         
@@ -57,7 +57,7 @@ namespace SongsOfConquest.Common.Localization
                 {
                     return null;
                 }
-                // The LanguageType value is used as the definition id, so the enum values must
+                // The LanguageId value is used as the definition id, so the enum values must
                 // match the definition ids.
                 return this.GetDefinition((ushort)_missingTranslationLanguage);
             }

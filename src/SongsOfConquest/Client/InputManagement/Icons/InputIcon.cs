@@ -87,7 +87,7 @@ namespace SongsOfConquest.Client.InputManagement.Icons
                 return false;
             }
 
-            if (!inputManager.TryGetBindingMetadata(InputAction.Value, out var bindings))
+            if (!inputManager.TryGetBindingMetadata(InputAction.Value, out System.Collections.Generic.IReadOnlyList<BindingMetadata> bindings))
             {
                 return false;
             }

@@ -22,7 +22,7 @@ namespace SongsOfConquest.Client.View.Effects {
             }
             // Built once from the current EventName and Target; changing either afterwards has no
             // effect until initialization runs again.
-            _eventController = new EventController( EventName,Target);
+            _eventController = new EventController(EventName, Target, null, false);
         }
 
         protected override void CustomPlayFeedback(Vector3 position, float attenuation = 1.0F) {

@@ -71,7 +71,7 @@ namespace SongsOfConquest.Client.View.Effects
 			// completes because the wait list is empty.
 			if (blueprint.SpecialEffectBehaviourPrefab.GetComponent<ISpecialEffectBehaviour>() != null)
 			{
-				if (blueprint.EffectTargeting == EffectTargeting.SingleTarget)
+				if (blueprint.EffectTargeting == EffectTargeting.OneEffectPerTarget)
 				{
 					// One instance per target, so one completion handle each.
 					foreach (var target in targets)

@@ -18,7 +18,7 @@ namespace SongsOfConquest.Client.View.Misc
             }
         }
 
-        public static Rect GetPixelRectFromTransform(RectTransform transform, Canvas canvas)
+        public static Rect GetPixelRectFromTransform(this RectTransform transform, Canvas canvas)
         {
             var roundedRectTransform = transform;
 

@@ -1,3 +1,4 @@
+using SongsOfConquest.Client.View.Animation;
 using SongsOfConquest.Client.View.Misc;
 using UnityEngine;
 

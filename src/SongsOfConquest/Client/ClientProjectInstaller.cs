@@ -1,0 +1,28 @@
+using Fennelia.Utilities;
+using SongsOfConquest.Client.Settings;
+using Zenject;
+
+namespace SongsOfConquest.Client
+{
+    /// <summary>
+    /// The project context's installer: the services that live for the whole run of the client.
+    /// </summary>
+    public class ClientProjectInstaller : MonoInstaller<ClientProjectInstaller>
+    {
+        public override void InstallBindings()
+        {
+            LogInstaller.Install(Container);
+
+            Container.BindInterfacesTo<UnityPlayerPrefs>().AsSingle();
+            Container.BindInterfacesTo<UnityTime>().AsSingle();
+            Container.BindInterfacesTo<AsyncTaskProcessor>().AsSingle();
+
+            Container.BindInterfacesTo<CommandLineArgumentsProvider>().AsSingle();
+            Container.BindInterfacesTo<LaunchSettings>().AsSingle();
+            Container.BindInterfacesTo<ClientCheats>().AsSingle();
+            Container.BindInterfacesTo<ClientDebugSettings>().AsSingle();
+            // The gamepad settings stay locked on this platform.
+            Container.BindInterfacesTo<ClientSettings>().AsSingle().WithArguments(false);
+        }
+    }
+}

@@ -1,9 +1,12 @@
 // The start's entry point: boots the client, runs frames until a frame count or the end of
 // standard input, reports, shuts down. Usage: Host [--frames N] [--data DIR]
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using UnityEngine;
+using Zenject;
 
 namespace Host
 {
@@ -27,6 +30,9 @@ namespace Host
             using (var host = new GameHost())
             {
                 Console.WriteLine($"Installed: {string.Join(", ", host.Installed)}");
+                Console.WriteLine($"Initialized: {Names(host.Container.ResolveAll<IInitializable>())}");
+                Console.WriteLine($"Ticking: {Names(host.Container.ResolveAll<ITickable>())}");
+                Console.WriteLine($"Disposed at the end: {Names(host.Container.ResolveAll<IDisposable>())}");
                 if (frames >= 0)
                 {
                     host.RunFrames(frames);
@@ -50,5 +56,7 @@ namespace Host
 
             return 0;
         }
+
+        private static string Names<T>(IEnumerable<T> services) => string.Join(", ", services.Select(s => s.GetType().Name).Distinct());
     }
 }

@@ -86,6 +86,20 @@ namespace Game.Tests
             Assert.Contains("<b>+0</b>", 0.GetFormattedNumber());
         }
 
+        // Answers every localization call with the key it was given.
+        public class KeyTexts : System.Reflection.DispatchProxy
+        {
+            protected override object Invoke(System.Reflection.MethodInfo method, object[] args) => "text:" + args[0];
+        }
+
+        [Fact]
+        public void BoolExtensions_LocalizeTrueAndFalse()
+        {
+            var localization = System.Reflection.DispatchProxy.Create<SongsOfConquest.Common.Localization.ILocalizationHandler, KeyTexts>();
+            Assert.Equal("text:DataTypes/Bool/True", true.Localize(localization));
+            Assert.Equal("text:DataTypes/Bool/False", false.Localize(localization));
+        }
+
         [Fact]
         public void ByteExtensions_SplitIntoChunks()
         {

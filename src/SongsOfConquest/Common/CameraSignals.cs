@@ -10,7 +10,7 @@ namespace SongsOfConquest.Common
     /// Relays camera requests to whatever is subscribed to the On* actions. Only one move
     /// completion handle exists at a time.
     /// </summary>
-    public class CameraSignals : ICameraSignalsInternal
+    public class CameraSignals : ICameraSignals, ICameraSignalsInternal
     {
         private Async _positionReachedAsync;
         

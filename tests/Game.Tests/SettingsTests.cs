@@ -63,6 +63,14 @@ namespace Game.Tests
             Assert.Equal(new[] { "MapA", "MapB" }, launch.AutoHotseatAdventureMaps);
             Assert.True(launch.EnableAiDataDump);
             Assert.False(launch.EnableExceptionDetector);
+
+            // The program reads its own command line: the test runner's has none of these options.
+            using (var host = new GameHost())
+            {
+                var own = host.Resolve<ILaunchSettings>();
+                Assert.Equal(AutoplayerType.None, own.AutoplayerType);
+                Assert.Empty(own.AutoHotseatAdventureMaps);
+            }
         }
 
         [Fact]

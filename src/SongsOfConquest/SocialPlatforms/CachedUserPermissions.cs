@@ -1,5 +1,6 @@
 using Bitwave;
 using Bitwave.Platform;
+using Fennelia.Utilities;
 
 namespace SongsOfConquest.SocialPlatforms
 {

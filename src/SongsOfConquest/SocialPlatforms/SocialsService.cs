@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading;
 using Bitwave;
 using Bitwave.Platform;
+using Fennelia.Utilities;
 using Cysharp.Threading.Tasks;
 using UnityEngine;
 using Zenject;

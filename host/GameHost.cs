@@ -2,7 +2,12 @@
 // and run the project context's installers. The program and the tests boot through this class.
 using System;
 using System.Collections.Generic;
+using System.Reflection;
+using Bitwave.Platform;
+using Cysharp.Threading.Tasks;
+using ModIOBrowser;
 using SongsOfConquest.Client;
+using SongsOfConquest.SocialPlatforms;
 using UnityEngine;
 using Zenject;
 using Object = UnityEngine.Object;
@@ -24,11 +29,33 @@ namespace Host
 
         public GameHost()
         {
+            StartPlatform();
             Context = new ProjectContext();
             var installers = new GameObject("ProjectContextInstallers");
             Object.DontDestroyOnLoad(installers);
             Install(installers.AddComponent<ClientProjectInstaller>());
             Context.Start();
+        }
+
+        /// <summary>
+        /// Loads the platform manifest and awaits PlatformInstaller.Initialize, running frames
+        /// meanwhile. The store credentials stay encrypted: the manifest gets its settings wrapper
+        /// without them, as the stand-in platforms need none.
+        /// </summary>
+        private static void StartPlatform()
+        {
+            var manifest = Resources.Load<PlatformManifest>(nameof(PlatformManifest));
+            typeof(PlatformManifest).GetField("_platformSettingsWrapper", BindingFlags.Instance | BindingFlags.NonPublic)
+                .SetValue(manifest, new PlatformManifest.PlatformSettingsWrapper(false, null, null, null, ScriptableObject.CreateInstance<PlatformSettings>()));
+            manifest.ModIOBrowserPrefab = new GameObject("ModIOBrowser", typeof(Browser));
+            Object.DontDestroyOnLoad(manifest.ModIOBrowserPrefab);
+
+            var initialize = PlatformInstaller.Initialize(manifest);
+            while (initialize.Status == UniTaskStatus.Pending)
+            {
+                FrameDriver.RunFrame();
+            }
+            initialize.GetAwaiter().GetResult();
         }
 
         private void Install(IInstaller installer)

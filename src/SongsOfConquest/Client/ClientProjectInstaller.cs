@@ -1,5 +1,7 @@
 using Fennelia.Utilities;
+using SongsOfConquest.Addons;
 using SongsOfConquest.Client.Settings;
+using SongsOfConquest.SocialPlatforms;
 using Zenject;
 
 namespace SongsOfConquest.Client
@@ -12,6 +14,8 @@ namespace SongsOfConquest.Client
         public override void InstallBindings()
         {
             LogInstaller.Install(Container);
+            PlatformInstaller.Install(Container);
+            AddonInstaller.Install(Container);
 
             Container.BindInterfacesTo<UnityPlayerPrefs>().AsSingle();
             Container.BindInterfacesTo<UnityTime>().AsSingle();

@@ -190,9 +190,8 @@ namespace SongsOfConquest.SocialPlatforms
 
             ActivityManifest = manifest.ActivityManifest;
             AchievementManifest = manifest.AchievementManifest;
-            // Always built against SteamManager. This cast throws InvalidCastException when the
-            // fallback platform is active.
-            AchievementManager = new SteamAchievementManager((SteamManager) PlatformManager, manifest.AchievementManifest.Assets);
+            // Always built against SteamManager, which is null when the fallback platform is active.
+            AchievementManager = new SteamAchievementManager(PlatformManager as SteamManager, manifest.AchievementManifest.Assets);
             if (AchievementManager != null)
             {
                 // Fire-and-forget, so achievements can still be initializing after Initialize

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using Bitwave.Platform;
+using Client.Settings;
 using Cysharp.Threading.Tasks;
 using ModIOBrowser;
 using SongsOfConquest.Client;
@@ -34,6 +35,9 @@ namespace Host
             var installers = new GameObject("ProjectContextInstallers");
             Object.DontDestroyOnLoad(installers);
             Install(installers.AddComponent<ClientProjectInstaller>());
+            Install(Resources.Load<NeutralArmySettingsInstaller>(nameof(NeutralArmySettingsInstaller)));
+            // The scene installers, as a scene would hold them.
+            Install(new GameObject("SceneContextInstallers").AddComponent<SceneLoadingWaiterInstaller>());
             Context.Start();
         }
 

@@ -8,8 +8,12 @@ using Client.Settings;
 using Cysharp.Threading.Tasks;
 using ModIOBrowser;
 using SongsOfConquest.Client;
+using SongsOfConquest.Client.Menu;
 using SongsOfConquest.SocialPlatforms;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.InputSystem;
+using UnityEngine.InputSystem.UI;
 using Zenject;
 using Object = UnityEngine.Object;
 
@@ -35,6 +39,7 @@ namespace Host
             var installers = new GameObject("ProjectContextInstallers");
             Object.DontDestroyOnLoad(installers);
             Install(installers.AddComponent<ClientProjectInstaller>());
+            Install(LoadInputProjectInstaller());
             Install(Resources.Load<NeutralArmySettingsInstaller>(nameof(NeutralArmySettingsInstaller)));
             // The scene installers, as a scene would hold them.
             Install(new GameObject("SceneContextInstallers").AddComponent<SceneLoadingWaiterInstaller>());
@@ -49,8 +54,8 @@ namespace Host
         private static void StartPlatform()
         {
             var manifest = Resources.Load<PlatformManifest>(nameof(PlatformManifest));
-            typeof(PlatformManifest).GetField("_platformSettingsWrapper", BindingFlags.Instance | BindingFlags.NonPublic)
-                .SetValue(manifest, new PlatformManifest.PlatformSettingsWrapper(false, null, null, null, ScriptableObject.CreateInstance<PlatformSettings>()));
+            SetField(manifest, "_platformSettingsWrapper",
+                new PlatformManifest.PlatformSettingsWrapper(false, null, null, null, ScriptableObject.CreateInstance<PlatformSettings>()));
             manifest.ModIOBrowserPrefab = new GameObject("ModIOBrowser", typeof(Browser));
             Object.DontDestroyOnLoad(manifest.ModIOBrowserPrefab);
 
@@ -60,6 +65,36 @@ namespace Host
                 FrameDriver.RunFrame();
             }
             initialize.GetAwaiter().GetResult();
+        }
+
+        /// <summary>
+        /// The input installer asset with the references that the engine would deserialize: the
+        /// actions asset read from its JSON, and the event system prefab. The machine's keyboard
+        /// and mouse are there before the game starts.
+        /// </summary>
+        private static InputProjectInstaller LoadInputProjectInstaller()
+        {
+            if (Keyboard.current == null)
+            {
+                InputSystem.AddDevice<Keyboard>();
+                InputSystem.AddDevice<Mouse>();
+            }
+
+            var installer = Resources.Load<InputProjectInstaller>(nameof(InputProjectInstaller));
+            var actions = InputActionAsset.FromJson(Resources.Load<TextAsset>("InputActions").text);
+            var prefabs = new GameObject("Prefabs");
+            prefabs.SetActive(false);
+            Object.DontDestroyOnLoad(prefabs);
+            var eventSystem = new GameObject("EventSystem", typeof(EventSystem), typeof(InputSystemUIInputModule));
+            eventSystem.transform.SetParent(prefabs.transform);
+            SetField(installer, "_inputActions", actions);
+            SetField(installer, "_eventSystemPrefab", eventSystem.GetComponent<EventSystem>());
+            return installer;
+        }
+
+        private static void SetField(object target, string name, object value)
+        {
+            target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(target, value);
         }
 
         private void Install(IInstaller installer)

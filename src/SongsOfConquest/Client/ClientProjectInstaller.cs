@@ -2,6 +2,7 @@ using Fennelia.Utilities;
 using SongsOfConquest.Addons;
 using SongsOfConquest.Client.Settings;
 using SongsOfConquest.SocialPlatforms;
+using SongsOfConquest.Utilities;
 using Zenject;
 
 namespace SongsOfConquest.Client
@@ -20,6 +21,7 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<UnityPlayerPrefs>().AsSingle();
             Container.BindInterfacesTo<UnityTime>().AsSingle();
             Container.BindInterfacesTo<AsyncTaskProcessor>().AsSingle();
+            Container.BindInterfacesTo<CameraLookup>().AsSingle();
 
             Container.BindInterfacesTo<CommandLineArgumentsProvider>().AsSingle();
             Container.BindInterfacesTo<LaunchSettings>().AsSingle();

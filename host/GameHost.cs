@@ -6,6 +6,7 @@ using System.Reflection;
 using Bitwave.Platform;
 using Client.Settings;
 using Cysharp.Threading.Tasks;
+using Fennelia.Sound;
 using ModIOBrowser;
 using SongsOfConquest.Client;
 using SongsOfConquest.Client.Menu;
@@ -42,7 +43,9 @@ namespace Host
             Install(LoadInputProjectInstaller());
             Install(Resources.Load<NeutralArmySettingsInstaller>(nameof(NeutralArmySettingsInstaller)));
             // The scene installers, as a scene would hold them.
-            Install(new GameObject("SceneContextInstallers").AddComponent<SceneLoadingWaiterInstaller>());
+            var scene = new GameObject("SceneContextInstallers");
+            Install(scene.AddComponent<SceneLoadingWaiterInstaller>());
+            Install(scene.AddComponent<SoundBankSceneLoaderInstaller>());
             Context.Start();
         }
 

@@ -1,8 +1,10 @@
+using Fennelia.Sound;
 using Fennelia.Utilities;
 using SongsOfConquest.Addons;
 using SongsOfConquest.Client.Settings;
 using SongsOfConquest.SocialPlatforms;
 using SongsOfConquest.Utilities;
+using UnityEngine;
 using Zenject;
 
 namespace SongsOfConquest.Client
@@ -22,6 +24,8 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<UnityTime>().AsSingle();
             Container.BindInterfacesTo<AsyncTaskProcessor>().AsSingle();
             Container.BindInterfacesTo<CameraLookup>().AsSingle();
+            Container.Bind<IWwiseSoundBankManifest>().FromInstance(Resources.Load<WwiseSoundBankManifest>(nameof(WwiseSoundBankManifest)));
+            Container.BindInterfacesTo<WwiseSoundBankLoader>().AsSingle();
 
             Container.BindInterfacesTo<CommandLineArgumentsProvider>().AsSingle();
             Container.BindInterfacesTo<LaunchSettings>().AsSingle();

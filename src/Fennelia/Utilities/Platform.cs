@@ -3,16 +3,13 @@ using System;
 namespace Fennelia.Utilities
 {
     /// <summary>
-    /// The operating system that the game runs on.
+    /// The kind of device that the game runs on.
     /// </summary>
     public static class Platform
     {
         public enum Type
         {
             Other,
-            Windows,
-            Mac,
-            Linux,
             Android,
             iOS
         }
@@ -20,9 +17,6 @@ namespace Fennelia.Utilities
         public static Type Current =>
             OperatingSystem.IsAndroid() ? Type.Android :
             OperatingSystem.IsIOS() ? Type.iOS :
-            OperatingSystem.IsWindows() ? Type.Windows :
-            OperatingSystem.IsMacOS() ? Type.Mac :
-            OperatingSystem.IsLinux() ? Type.Linux :
             Type.Other;
     }
 }

@@ -23,6 +23,5 @@ namespace UnityEngine
 
         public static int NameToLayer(string layerName) => Array.IndexOf(s_Names, layerName);
 
-        public static string LayerToName(int layer) => layer >= 0 && layer < s_Names.Length ? s_Names[layer] ?? string.Empty : string.Empty;
     }
 }

@@ -5,18 +5,8 @@ namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
-        private readonly List<string> m_BlendShapes = new List<string>();
-
-        public int blendShapeCount => m_BlendShapes.Count;
-
-        // A frame of a new name adds a shape; the vertex deltas are not kept (nothing is drawn).
-        public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
-        {
-            if (!m_BlendShapes.Contains(shapeName))
-            {
-                m_BlendShapes.Add(shapeName);
-            }
-        }
+        // Imported meshes are not here, so a mesh has no blend shapes.
+        public int blendShapeCount => 0;
     }
 
     public class SkinnedMeshRenderer : Renderer

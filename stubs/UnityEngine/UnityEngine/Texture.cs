@@ -27,9 +27,6 @@ namespace UnityEngine
         public int height { get; protected set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; }
-
-        // Counts uploads of changed pixels (Apply).
-        public uint updateCount { get; protected set; }
     }
 
     public class Texture2D : Texture
@@ -62,7 +59,10 @@ namespace UnityEngine
 
         public Color GetPixel(int x, int y) => Pixels()[Index(x, y)];
 
-        public void Apply() => updateCount++;
+        // Nothing to upload: the pixels are only kept here.
+        public void Apply()
+        {
+        }
 
         private Color32[] Pixels()
         {

@@ -8,10 +8,9 @@ using UnityEngine;
 namespace RenderHeads.Media.AVProVideo
 {
     // Nothing is decoded: a media file that exists plays for SimulatedDuration seconds of unscaled time times PlaybackRate.
-    public class MediaPlayer : MonoBehaviour, IMediaControl, IMediaInfo, ISubtitles
+    public class MediaPlayer : MonoBehaviour, ISubtitles
     {
         public double SimulatedDuration = 10.0;
-        public bool Loop;
 
         private readonly MediaPlayerEvent _events = new MediaPlayerEvent();
         private readonly List<(double start, double end, int index, string text)> _cues = new List<(double, double, int, string)>();
@@ -26,8 +25,6 @@ namespace RenderHeads.Media.AVProVideo
         private float _volume = 1f;
 
         public MediaPlayerEvent Events => _events;
-        public IMediaControl Control => this;
-        public IMediaInfo Info => this;
         public ISubtitles Subtitles => this;
         public bool SideloadSubtitles { get; set; }
         public float PlaybackRate { get; set; } = 1f;
@@ -41,14 +38,14 @@ namespace RenderHeads.Media.AVProVideo
         // The file is looked for at the next frame: then ReadyToPlay (and Started when autoPlay), or Error with LoadFailed.
         public bool OpenMedia(MediaPath path, bool autoPlay = true)
         {
-            CloseMedia();
+            Close();
             _media = path;
             _opening = true;
             _autoPlay = autoPlay;
             return path != null && !string.IsNullOrEmpty(path.Path);
         }
 
-        public void CloseMedia()
+        private void Close()
         {
             if (_media != null)
             {
@@ -85,9 +82,7 @@ namespace RenderHeads.Media.AVProVideo
             return true;
         }
 
-        public void DisableSubtitles() => SideloadSubtitles = false;
-
-        public void Play()
+        private void Play()
         {
             if (_ready && !_playing)
             {
@@ -102,23 +97,8 @@ namespace RenderHeads.Media.AVProVideo
             _autoPlay |= _opening;
         }
 
-        public void Pause() => _playing = false;
-
-        public void Stop() => Pause();
-
-        public void Seek(double time)
-        {
-            _time = Math.Max(0, Math.Min(time, SimulatedDuration));
-            _finished = false;
-        }
-
-        public bool IsPlaying() => _playing;
-
-        public bool IsFinished() => _finished;
-
-        public double GetCurrentTime() => _time;
-
-        public double GetDuration() => _ready ? SimulatedDuration : 0;
+        // Pauses, as AVPro's Stop does.
+        public void Stop() => _playing = false;
 
         public int GetSubtitleIndex() => SideloadSubtitles && _cueIndex >= 0 ? _cues[_cueIndex].index : -1;
 
@@ -149,10 +129,6 @@ namespace RenderHeads.Media.AVProVideo
                 return;
             }
             _time += Time.unscaledDeltaTime * PlaybackRate;
-            if (_time >= SimulatedDuration && Loop)
-            {
-                _time %= Math.Max(SimulatedDuration, 1e-3);
-            }
             int cue = _cues.FindIndex(c => _time >= c.start && _time < c.end);
             if (cue != _cueIndex)
             {

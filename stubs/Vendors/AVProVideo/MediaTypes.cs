@@ -61,21 +61,6 @@ namespace RenderHeads.Media.AVProVideo
         internal bool Exists() => !string.IsNullOrEmpty(Path) && File.Exists(GetResolvedFullPath());
     }
 
-    public interface IMediaControl
-    {
-        void Play();
-        void Pause();
-        void Seek(double time);
-        bool IsPlaying();
-        bool IsFinished();
-        double GetCurrentTime();
-    }
-
-    public interface IMediaInfo
-    {
-        double GetDuration();
-    }
-
     public interface ISubtitles
     {
         // The number of the cue shown now (as written in the .srt file), or -1.

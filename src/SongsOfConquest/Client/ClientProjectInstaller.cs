@@ -1,6 +1,8 @@
 using Fennelia.Sound;
 using Fennelia.Utilities;
 using SongsOfConquest.Addons;
+using SongsOfConquest.Common.Localization;
+using SongsOfConquest.Modding;
 using SongsOfConquest.Client.Settings;
 using SongsOfConquest.SocialPlatforms;
 using SongsOfConquest.Utilities;
@@ -33,6 +35,33 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<ClientDebugSettings>().AsSingle();
             // The gamepad settings stay locked on this platform.
             Container.BindInterfacesTo<ClientSettings>().AsSingle().WithArguments(false);
+
+            Container.Bind<ILanguageManifest>().FromInstance(Resources.Load<LanguageManifest>(nameof(LanguageManifest)));
+            Container.BindInterfacesTo<LocalizationManifest>().AsSingle();
+            Container.BindInterfacesTo<I2LocalizationHandler>().AsSingle();
+            Container.BindInterfacesTo<ModReloader>().AsSingle();
+            InstallSystemPopups();
+        }
+
+        /// <summary>
+        /// The popup views live under the popup canvas, which hides itself until a popup shows.
+        /// </summary>
+        private void InstallSystemPopups()
+        {
+            var canvas = new GameObject(nameof(SystemPopupCanvas), typeof(Canvas));
+            DontDestroyOnLoad(canvas);
+            Container.BindInterfacesTo<SystemPopupBlocker>().FromInstance(AddView<SystemPopupBlocker>(canvas));
+            Container.BindInterfacesTo<SystemPopup>().FromInstance(AddView<SystemPopup>(canvas));
+            Container.BindInterfacesTo<EULAPopup>().FromInstance(AddView<EULAPopup>(canvas));
+            Container.BindInterfacesTo<SystemPopupCanvas>().FromInstance(canvas.AddComponent<SystemPopupCanvas>());
+            Container.BindInterfacesTo<SystemPopupManager>().AsSingle();
+        }
+
+        private static T AddView<T>(GameObject canvas) where T : Component
+        {
+            var view = new GameObject(typeof(T).Name);
+            view.transform.SetParent(canvas.transform, false);
+            return view.AddComponent<T>();
         }
     }
 }

@@ -5,6 +5,7 @@ namespace SongsOfConquest.Common.Localization
     /// </summary>
     public enum LanguageId : ushort
     {
-        English = 1
+        English = 1,
+        French = 2
     }
 }

@@ -56,6 +56,14 @@ namespace Host
         /// </summary>
         private static void StartPlatform()
         {
+            // Each boot starts the platform over, as a new process (or the engine's domain reload) would.
+            foreach (var field in typeof(PlatformInstaller).GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic))
+            {
+                if (!field.IsLiteral && !field.IsInitOnly)
+                {
+                    field.SetValue(null, field.FieldType.IsValueType ? Activator.CreateInstance(field.FieldType) : null);
+                }
+            }
             var manifest = Resources.Load<PlatformManifest>(nameof(PlatformManifest));
             SetField(manifest, "_platformSettingsWrapper",
                 new PlatformManifest.PlatformSettingsWrapper(false, null, null, null, ScriptableObject.CreateInstance<PlatformSettings>()));

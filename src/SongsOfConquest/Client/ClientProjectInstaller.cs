@@ -4,6 +4,7 @@ using SongsOfConquest.Addons;
 using SongsOfConquest.Common.Localization;
 using SongsOfConquest.Modding;
 using SongsOfConquest.Client.Settings;
+using SongsOfConquest.Client.UI;
 using SongsOfConquest.SocialPlatforms;
 using SongsOfConquest.Utilities;
 using UnityEngine;
@@ -21,6 +22,9 @@ namespace SongsOfConquest.Client
             LogInstaller.Install(Container);
             PlatformInstaller.Install(Container);
             AddonInstaller.Install(Container);
+            Container.BindInterfacesTo<PlatformManager>().AsSingle();
+            Container.BindInterfacesTo<UserPrivilegeManager>().AsSingle();
+            Container.BindInterfacesTo<UISelectionLayerStack>().AsSingle();
 
             Container.BindInterfacesTo<UnityPlayerPrefs>().AsSingle();
             Container.BindInterfacesTo<UnityTime>().AsSingle();
@@ -40,6 +44,12 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<LocalizationManifest>().AsSingle();
             Container.BindInterfacesTo<I2LocalizationHandler>().AsSingle();
             Container.BindInterfacesTo<ModReloader>().AsSingle();
+            Container.BindInterfacesTo<Fennelia.GameConfig.GameConfig>().AsSingle();
+            Container.BindInterfacesTo<PlatformUtility>().AsSingle();
+            Container.BindInterfacesTo<LocalRelationshipDatabase>().AsSingle();
+            Container.BindInterfacesTo<UserRelationshipManager>().AsSingle();
+            Container.BindInterfacesTo<VirtualKeyboard>().AsSingle();
+            Container.BindInterfacesTo<FileSystemManager>().AsSingle();
             InstallSystemPopups();
         }
 

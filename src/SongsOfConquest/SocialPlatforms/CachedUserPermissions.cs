@@ -41,11 +41,11 @@ namespace SongsOfConquest.SocialPlatforms
         }
 
         /// <summary>
-        /// Only sets reasons and never clears them, so a relationship denial stays after unmute or
-        /// unblock.
+        /// Clears the earlier relationship reasons, so a denial goes with an unmute or unblock.
         /// </summary>
         public void RefreshRelationshipPermissions(bool muted, bool blocked)
         {
+            System.Array.Clear(_relationshipPermissionToDenyReason, 0, _relationshipPermissionToDenyReason.Length);
             if (muted)
             {
                 SetRelationshipPermission(UserPermission.Speaking, UserPermissionDenyReason.MuteListRestrictsTarget);

@@ -32,7 +32,7 @@ namespace SongsOfConquest.SocialPlatforms
 				switch (arg)
 				{
 					// More than one '=' means the argument carries a whole connect string, e.g.
-					// "--lbId=--lbId=abc", so it is parsed in full and returned at once.
+					// "--lbId=abc --region=eu", so it is parsed in full and returned at once.
 					case not null when (arg.StartsWith("--lbId=") && arg.Count(f => f == '=') > 1):
 					{
 						return ParseFromConnectString(arg, log);

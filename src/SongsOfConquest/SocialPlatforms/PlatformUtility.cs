@@ -155,6 +155,9 @@ namespace SongsOfConquest.SocialPlatforms
 
 		public string UserIDToPhotonString(NativeUserID id)
 		{
+			// An off-network ID already holds its whole Photon string, prefix included.
+			if (id is OffNetworkUserID)
+				return id.StringValue;
 			char idPrefix = PhotonStringPrefixForNetworkID(id);
 			return $"{idPrefix}-{id.StringValue}";
 		}

@@ -37,8 +37,8 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<LaunchSettings>().AsSingle();
             Container.BindInterfacesTo<ClientCheats>().AsSingle();
             Container.BindInterfacesTo<ClientDebugSettings>().AsSingle();
-            // The gamepad settings stay locked on this platform.
-            Container.BindInterfacesTo<ClientSettings>().AsSingle().WithArguments(false);
+            // Gamepads are unlocked, so a pad's button switches the input to gamepad mode.
+            Container.BindInterfacesTo<ClientSettings>().AsSingle().WithArguments(true);
 
             Container.Bind<ILanguageManifest>().FromInstance(Resources.Load<LanguageManifest>(nameof(LanguageManifest)));
             Container.BindInterfacesTo<LocalizationManifest>().AsSingle();
@@ -50,6 +50,7 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<UserRelationshipManager>().AsSingle();
             Container.BindInterfacesTo<VirtualKeyboard>().AsSingle();
             Container.BindInterfacesTo<FileSystemManager>().AsSingle();
+            Container.BindInterfacesAndSelfTo<Fennelia.Client.InputManagement.GamepadGlobalHotkeys>().AsSingle();
             InstallSystemPopups();
         }
 

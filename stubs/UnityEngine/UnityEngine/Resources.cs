@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Resources: assets loaded by name from a Resources folder (text/data files and ScriptableObjects kept as JSON).
+// Stand-in for UnityEngine.Resources: assets loaded by name from a Resources folder (text/data files, ScriptableObjects kept as JSON, PNG images as blank textures or sprites).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -72,6 +72,10 @@ namespace UnityEngine
             {
                 asset = new TextAsset(File.ReadAllBytes(file));
             }
+            else if ((type == typeof(Sprite) || type.IsAssignableFrom(typeof(Texture2D))) && extension == ".png")
+            {
+                asset = ReadImage(file, type == typeof(Sprite));
+            }
             if (asset != null)
             {
                 asset.name = Path.GetFileNameWithoutExtension(file);
@@ -84,6 +88,23 @@ namespace UnityEngine
                 }
             }
             return asset;
+        }
+
+        // An image is a blank texture of the size that its PNG header gives, or a sprite covering all of it.
+        private static Object ReadImage(string file, bool sprite)
+        {
+            byte[] header = new byte[24];
+            using (FileStream stream = File.OpenRead(file))
+            {
+                if (stream.Read(header, 0, header.Length) < header.Length)
+                {
+                    return null;
+                }
+            }
+            int width = (header[16] << 24) | (header[17] << 16) | (header[18] << 8) | header[19];
+            int height = (header[20] << 24) | (header[21] << 16) | (header[22] << 8) | header[23];
+            var texture = new Texture2D(width, height) { name = Path.GetFileNameWithoutExtension(file) };
+            return sprite ? Sprite.Create(texture, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f)) : texture;
         }
 
         // Each folder and the file name are matched without regard to case; .meta files are not assets.

@@ -378,7 +378,8 @@ namespace SongsOfConquest.Client.InputManagement
 
     protected IEnumerable<IInputEventCallback> GetCallbacks(InputLevel inputLevel)
     {
-      return _callbacks[inputLevel].AsReadOnly();
+      // A copy, so that callbacks may register or unregister while being called.
+      return _callbacks[inputLevel].ToArray();
     }
 
     /// <summary>

@@ -79,8 +79,8 @@ namespace SongsOfConquest.Client.InputManagement
       {
         ControlChangeHandlers[i].OnControlsChanged(Current);
         
-        // Clamp the index in case the list shrank
-        i = Mathf.Min(i, ControlChangeHandlers.Count - 1);
+        // Clamp the index in case the list shrank; a handler that removed only itself leaves i - 1 next
+        i = Mathf.Min(i, ControlChangeHandlers.Count);
       }
     }
   }

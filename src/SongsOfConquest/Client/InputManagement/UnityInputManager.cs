@@ -955,7 +955,7 @@ namespace SongsOfConquest.Client.InputManagement
 
 		public override Async<RebindingResponse> AddOverride(ActionReference action)
 		{
-			InputAction inputAction = _actions[action.Identifier];
+			InputAction inputAction = _actions.FindAction(action.Identifier);
 
 			if (inputAction == null)
 				return Async<RebindingResponse>.MakePrecompleted(new RebindingResponse(action, RebindingResult.Error, "Action not found"));
@@ -1003,7 +1003,7 @@ namespace SongsOfConquest.Client.InputManagement
 
 		public override Async<RebindingResponse> RemoveOverride(ActionReference action)
 		{
-			InputAction inputAction = _actions[action.Identifier];
+			InputAction inputAction = _actions.FindAction(action.Identifier);
 			if (inputAction == null)
 				return Async<RebindingResponse>.MakePrecompleted(new RebindingResponse(action, RebindingResult.Error, "Action not found"));
 
@@ -1016,7 +1016,7 @@ namespace SongsOfConquest.Client.InputManagement
 		public override bool TryGetOverride(ActionReference action, out BindingContainer bindingContainer)
 		{
 			bindingContainer = null;
-			InputAction inputAction = _actions[action.Identifier];
+			InputAction inputAction = _actions.FindAction(action.Identifier);
 			if (inputAction == null)
 				return false;
 

@@ -155,6 +155,7 @@ namespace SongsOfConquest.Client.InputManagement.Screen
             if (button.wasReleasedThisFrame)
             {
                 input._becameInactiveAtFrame = Time.frameCount;
+                input.IsHolding = false;
                 input.OnEnd.SafeInvoke();
             }
         }

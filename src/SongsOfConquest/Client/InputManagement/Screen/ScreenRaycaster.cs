@@ -58,12 +58,15 @@ namespace SongsOfConquest.Client.InputManagement.Screen
             {
                 for (var i = 0; i < _raycastResults.Count; i++)
                 {
-                    _gameObjects.Add(_raycastResults[i].gameObject);
+                    if (_raycastResults[i].gameObject.GetComponent<T>() != null)
+                    {
+                        _gameObjects.Add(_raycastResults[i].gameObject);
+                    }
                 }
             }
 
-            // UI results come first, in event system order, followed by world hits whose object
-            // has a T.
+            // UI results whose object has a T come first, in event system order, followed by
+            // world hits whose object has a T.
             if (cameraLookup.GetBrainCamera() != null)
             {
                 var camera = cameraLookup.GetBrainCamera();

@@ -14,14 +14,16 @@ namespace UnityEngine
         private static readonly List<(Object obj, double time)> s_DelayedDestroys = new List<(Object, double)>();
         private static readonly Dictionary<(Type, string), MethodInfo> s_Messages = new Dictionary<(Type, string), MethodInfo>();
 
-        // A parameterless instance method of that name, of any visibility, declared on the type or a base script class.
+        // A parameterless instance method of that name, of any visibility, declared on the type or a base class above the
+        // engine's own bases (the components of Unity's packages, such as UI, TMPro and Cinemachine, get their messages too).
         internal static MethodInfo FindMessage(Type type, string name)
         {
             if (s_Messages.TryGetValue((type, name), out MethodInfo found))
             {
                 return found;
             }
-            for (Type t = type; found is null && t is not null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
+            for (Type t = type; found is null && t is not null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject)
+                && t != typeof(Behaviour) && t != typeof(Component) && t != typeof(Object); t = t.BaseType)
             {
                 found = t.GetMethod(name, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly,
                     null, Type.EmptyTypes, null);

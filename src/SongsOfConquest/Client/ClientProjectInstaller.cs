@@ -1,13 +1,21 @@
+using System;
+using System.Reflection;
+using Fennelia.Client.InputManagement;
+using Fennelia.GameConfig;
 using Fennelia.Sound;
 using Fennelia.Utilities;
 using SongsOfConquest.Addons;
+using SongsOfConquest.Common.Details;
 using SongsOfConquest.Common.Localization;
 using SongsOfConquest.Modding;
 using SongsOfConquest.Client.Settings;
 using SongsOfConquest.Client.UI;
+using SongsOfConquest.Common.Details;
 using SongsOfConquest.SocialPlatforms;
 using SongsOfConquest.Utilities;
+using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 using Zenject;
 
 namespace SongsOfConquest.Client
@@ -17,6 +25,8 @@ namespace SongsOfConquest.Client
     /// </summary>
     public class ClientProjectInstaller : MonoInstaller<ClientProjectInstaller>
     {
+        private GameObject _widgetPrefabs;
+
         public override void InstallBindings()
         {
             LogInstaller.Install(Container);
@@ -44,14 +54,70 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<LocalizationManifest>().AsSingle();
             Container.BindInterfacesTo<I2LocalizationHandler>().AsSingle();
             Container.BindInterfacesTo<ModReloader>().AsSingle();
-            Container.BindInterfacesTo<Fennelia.GameConfig.GameConfig>().AsSingle();
+            Container.BindInterfacesTo<GameConfig>().AsSingle();
             Container.BindInterfacesTo<PlatformUtility>().AsSingle();
             Container.BindInterfacesTo<LocalRelationshipDatabase>().AsSingle();
             Container.BindInterfacesTo<UserRelationshipManager>().AsSingle();
             Container.BindInterfacesTo<VirtualKeyboard>().AsSingle();
             Container.BindInterfacesTo<FileSystemManager>().AsSingle();
-            Container.BindInterfacesAndSelfTo<Fennelia.Client.InputManagement.GamepadGlobalHotkeys>().AsSingle();
+            Container.BindInterfacesAndSelfTo<GamepadGlobalHotkeys>().AsSingle();
+            InstallUIWidgets();
             InstallSystemPopups();
+        }
+
+        /// <summary>
+        /// The UI factories and pools make their widgets from the plainest prefabs: the widget and its parts, kept
+        /// hidden.
+        /// </summary>
+        private void InstallUIWidgets()
+        {
+            _widgetPrefabs = new GameObject("UIWidgetPrefabs");
+            _widgetPrefabs.SetActive(false);
+            DontDestroyOnLoad(_widgetPrefabs);
+
+            var plain = Widget(typeof(UITransform));
+            var label = Widget(typeof(UIText), typeof(UITextMesh));
+            Container.BindFactory<IUITransform, UITransformFactory>().FromComponentInNewPrefab(plain);
+            Container.BindFactory<IUIText, UITextFactory>().FromComponentInNewPrefab(label);
+            Container.BindFactory<IUITextMesh, UITextMeshFactory>().FromComponentInNewPrefab(Widget(typeof(UITextMesh)));
+            Container.BindFactory<IUIImage, UIImageFactory>().FromComponentInNewPrefab(Widget(typeof(UIImage)));
+            Container.BindFactory<IUIToggle, UIToggleFactory>().FromComponentInNewPrefab(Widget(typeof(UIToggle), typeof(Toggle)));
+            var dropdown = Widget(typeof(UIDropdown), typeof(Dropdown));
+            var template = Widget(typeof(RectTransform)).GetComponent<RectTransform>();
+            template.SetParent(dropdown.transform, false);
+            dropdown.GetComponent<Dropdown>().template = template;
+            Container.BindFactory<IUIDropdown, UIDropdownFactory>().FromComponentInNewPrefab(dropdown);
+            Container.BindFactory<IUITextMeshDropdown, UITextMeshDropdownFactory>().FromComponentInNewPrefab(Widget(typeof(UITextMeshDropdown), typeof(TMP_Dropdown)));
+            Container.BindMemoryPoolCustomInterface<IUITransform, UIPool<IUITransform>, IUIPool<IUITransform>>().FromComponentInNewPrefab(plain);
+            Container.BindMemoryPoolCustomInterface<IUITransform, UITransformPool, IUITransformPool>().FromComponentInNewPrefab(plain);
+            Container.BindMemoryPoolCustomInterface<IUIText, UITextPool, IUITextPool>().FromComponentInNewPrefab(label);
+
+            // The details drawer and its parts; the divider and the space hold their part as the prefab would.
+            Container.BindFactory<IDetailsImageDivider, DetailsImageDividerFactory>().FromComponentInNewPrefab(
+                Holding(typeof(DetailsImageDivider), typeof(Image), "_dividerImage"));
+            Container.BindFactory<IDetailsEmptySpace, DetailsEmptySpaceFactory>().FromComponentInNewPrefab(
+                Holding(typeof(DetailsEmptySpace), typeof(LayoutElement), "_layoutElement"));
+            Container.BindMemoryPool<DetailsBehaviour, DetailsBehaviour.Pool>().FromComponentInNewPrefab(Widget(typeof(DetailsBehaviour)));
+            Container.Bind<IDetailsDrawer>().To<DetailsDrawer>().AsTransient();
+        }
+
+        private GameObject Widget(params Type[] parts)
+        {
+            var widget = new GameObject(parts[0].Name);
+            widget.transform.SetParent(_widgetPrefabs.transform, false);
+            widget.AddComponent<RectTransform>();
+            foreach (var part in parts)
+            {
+                widget.AddComponent(part);
+            }
+            return widget;
+        }
+
+        private GameObject Holding(Type widget, Type part, string field)
+        {
+            var made = Widget(widget, part);
+            widget.GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(made.GetComponent(widget), made.GetComponent(part));
+            return made;
         }
 
         /// <summary>

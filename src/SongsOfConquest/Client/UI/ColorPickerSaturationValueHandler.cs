@@ -24,7 +24,7 @@ namespace SongsOfConquest.Client.UI
         
         public System.Action onChanged;
 
-        private RectTransform _rectTransform;
+        private RectTransform _rectTransform => transform as RectTransform;
 
         public void SetTexture(Texture tex)
         {
@@ -43,11 +43,6 @@ namespace SongsOfConquest.Client.UI
             Refresh();
         }
         
-        void Awake()
-        {
-            _rectTransform = transform as RectTransform;
-        }
-
         public void OnBeginDrag(PointerEventData eventData)
         {
             UpdateDrag(eventData);

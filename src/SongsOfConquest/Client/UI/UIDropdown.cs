@@ -34,12 +34,10 @@ namespace SongsOfConquest.Client.UI
 
         public bool Interactable
         {
-            // Reads the cached field directly; it stays null until some other member has called
-            // GetDropdown.
-            get => _dropdown.interactable;
+            get => GetDropdown().interactable;
             set 
             { 
-                _dropdown.interactable = value; 
+                GetDropdown().interactable = value; 
                 if(InputIcon != null)
                 {
                     InputIcon.SetVisible(value);

@@ -34,7 +34,7 @@ namespace SongsOfConquest.Client.UI
             public Item(GameObject gameObject)
             {
                 _gameObject = gameObject;
-                _toggle = _gameObject.GetComponentInChildren<IUIToggle>();
+                _toggle = _gameObject.GetComponentInChildren<IUIToggle>(true);
                 _toggle.OnToggleValueChanged += HandleToggleValueChanged;
             }
 

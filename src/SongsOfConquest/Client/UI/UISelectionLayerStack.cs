@@ -213,7 +213,7 @@ namespace SongsOfConquest.Client.UI
         {
             bool ValidSelectable(UnityEngine.UI.Selectable selectable)
             {
-                return selectable != null && selectable.interactable && selectable.isActiveAndEnabled;
+                return selectable != null && selectable.IsInteractable() && selectable.isActiveAndEnabled;
             }
             
             UnityEngine.UI.Selectable FindNewSelectable(UnityEngine.UI.Selectable lastSelectable)

@@ -232,6 +232,7 @@ namespace SongsOfConquest.Client.UI
 			_latestLanguage = GlobalLocalizationVariables.SelectedLanguage;
 
 			UpdateAutoSize();
+			UpdateText();
 		}
 
 		protected override void OnEnable()

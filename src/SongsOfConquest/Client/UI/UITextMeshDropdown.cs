@@ -326,7 +326,7 @@ namespace SongsOfConquest.Client.UI
         public void Show()
         {
             BlockCancelInput = true;
-            _dropdown.Show();
+            GetDropdown().Show();
 
             var scrolltarget = 
                 _dropdown.GetComponentInChildren<AutoScrollToSelected>(false);

@@ -65,7 +65,7 @@ namespace SongsOfConquest.Client.UI
 		/// Rect transforms map Size to sizeDelta, with z dropped and set to 0 on reads. Other
 		/// transforms map it to localScale.
 		/// </summary>
-		public Vector3 Size                   { get => (transform as RectTransform  ) ?.sizeDelta ??  ((this != null && transform != null)?transform.localScale : Vector3.one);
+		public Vector3 Size                   { get => (Vector3?)(transform as RectTransform  ) ?.sizeDelta ??  ((this != null && transform != null)?transform.localScale : Vector3.one);
 																										set { if ((transform as RectTransform) != null) ( transform as RectTransform ).sizeDelta = value; else if (this != null && transform != null)transform.localScale = value; } }
 		public Vector3 Scale                  { get => (this != null && transform != null) ? transform.localScale : Vector3.one   ;  set { if (this!=null && transform!=null)transform.localScale = value;    } }
 		public Quaternion Rotation            { get => (this != null && transform != null) ? transform.rotation : Quaternion.identity   ; set { if (this != null && transform != null)transform.rotation = value; } }

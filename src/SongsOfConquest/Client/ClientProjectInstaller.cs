@@ -9,6 +9,7 @@ using SongsOfConquest.Common.Details;
 using SongsOfConquest.Common.Localization;
 using SongsOfConquest.Modding;
 using SongsOfConquest.Client.Settings;
+using SongsOfConquest.Client.Audio;
 using SongsOfConquest.Client.UI;
 using SongsOfConquest.Common.Details;
 using SongsOfConquest.SocialPlatforms;
@@ -63,6 +64,31 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesAndSelfTo<GamepadGlobalHotkeys>().AsSingle();
             InstallUIWidgets();
             InstallSystemPopups();
+            InstallSound();
+        }
+
+        /// <summary>
+        /// The sound manager with its emitter pool, debug markers and mod sounds, the music, and the listener: an
+        /// object of its own that the listener controller moves, with a blank debug sprite.
+        /// </summary>
+        private void InstallSound()
+        {
+            Container.BindMemoryPool<WwiseGameObject, WwiseGameObject.Pool>().FromComponentInNewPrefab(Widget(typeof(WwiseGameObject)));
+            Container.BindMemoryPool<WwiseEventControllerDebugBehaviour, WwiseEventControllerDebugBehaviour.Pool>()
+                .FromComponentInNewPrefab(Holding(typeof(WwiseEventControllerDebugBehaviour), typeof(UITextMesh), "_debugText"));
+            Container.BindInterfacesTo<WwiseGameObjectManager>().AsSingle();
+            Container.BindInterfacesTo<CustomSoundProvider>().AsSingle();
+            Container.BindInterfacesTo<SoundManager>().AsSingle();
+            Container.BindInterfacesTo<MusicManager>().AsSingle();
+
+            var listener = new GameObject("AudioListener");
+            DontDestroyOnLoad(listener);
+            Container.BindInstance(new AudioListenerController.Settings
+            {
+                ListenerTransform = listener.AddComponent<UnityTransform>(),
+                DebugSpritePrefab = Widget(typeof(SpriteRenderer)).GetComponent<SpriteRenderer>()
+            });
+            Container.BindInterfacesTo<AudioListenerController>().AsSingle();
         }
 
         /// <summary>

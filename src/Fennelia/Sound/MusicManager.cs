@@ -83,7 +83,7 @@ namespace Fennelia.Sound
             {
                 timestamp = UnityEngine.Time.realtimeSinceStartup,
                 type = type,
-                importance = importance == MusicImportance.NotImportant ? MusicImportance.NotImportant : MusicImportance.Forced,
+                importance = importance == MusicImportance.NotImportant ? MusicImportance.NotImportant : MusicImportance.Important,
                 IsBattle = isBattle
             };
 

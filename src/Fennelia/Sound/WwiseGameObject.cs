@@ -14,6 +14,8 @@ namespace Fennelia.Sound
       {
         wwiseGameObject.gameObject.SetActive(true);
         wwiseGameObject.name = "2D_Sound";
+        // A reused emitter starts at no position, not where its last sound played.
+        wwiseGameObject.transform.position = Vector3.zero;
         wwiseGameObject.transform.SetAsFirstSibling();
       }
 

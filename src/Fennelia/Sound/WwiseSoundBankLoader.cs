@@ -49,9 +49,10 @@ namespace Fennelia.Sound
         {
           Debug.LogError($"Wwise SoundBank of {type} could not be loaded!");
         }
-        else
+        else if (!_loadedBanks.TryAdd(type, bank))
         {
-          _loadedBanks.Add(type, bank);
+          // A second load of the type started before the first one ended: it is undone.
+          bank.Unload();
         }
 
         asyncObject.Complete();

@@ -24,8 +24,9 @@ namespace UnityEngine
         public static float fixedTime => (float)s_FixedTime;
         public static float fixedDeltaTime { get; set; } = 0.02f;
         public static float fixedUnscaledDeltaTime => s_TimeScale > 0f ? fixedDeltaTime / s_TimeScale : fixedDeltaTime;
-        public static float realtimeSinceStartup => (float)s_Clock.Elapsed.TotalSeconds;
-        public static double realtimeSinceStartupAsDouble => s_Clock.Elapsed.TotalSeconds;
+        // Never behind the frames run so far: frames the driver runs faster than real time still count as time gone by.
+        public static float realtimeSinceStartup => (float)realtimeSinceStartupAsDouble;
+        public static double realtimeSinceStartupAsDouble => Math.Max(s_Clock.Elapsed.TotalSeconds, s_UnscaledTime);
 
         public static float timeScale
         {

@@ -32,6 +32,17 @@ public static class AkSoundEngine
     private static readonly List<Action> s_Pending = new List<Action>();
     private static Runner s_Runner;
 
+    // The engine terminates when the program quits (as the integration's AkInitializer does): a next start begins empty.
+    static AkSoundEngine()
+    {
+        Application.quitting += () =>
+        {
+            s_Playing.Clear(); s_Registered.Clear(); s_Rtpcs.Clear(); s_Switches.Clear();
+            s_States.Clear(); s_Banks.Clear(); s_Pending.Clear();
+            AkCallbackManager.IsLoggingEnabled = false;
+        };
+    }
+
     public static AKRESULT RegisterGameObj(GameObject gameObject)
     {
         if (gameObject == null)
@@ -94,10 +105,25 @@ public static class AkSoundEngine
         return AKRESULT.AK_Success;
     }
 
+    // The object's current switch in the group as its id (0 and AK_Fail if never set).
+    public static AKRESULT GetSwitch(string switchGroup, GameObject gameObject, out uint switchState)
+    {
+        bool set = s_Switches.TryGetValue((switchGroup, gameObject), out string name);
+        switchState = set ? GetIDFromString(name) : 0;
+        return set ? AKRESULT.AK_Success : AKRESULT.AK_Fail;
+    }
+
     public static AKRESULT SetState(string stateGroup, string state)
     {
         s_States[stateGroup] = state;
         return AKRESULT.AK_Success;
+    }
+
+    // The group's current state as its id (0 and AK_Fail if never set).
+    public static AKRESULT GetState(string stateGroup, out uint state)
+    {
+        state = s_States.TryGetValue(stateGroup, out string name) ? GetIDFromString(name) : 0;
+        return s_States.ContainsKey(stateGroup) ? AKRESULT.AK_Success : AKRESULT.AK_Fail;
     }
 
     // Fails (AK_INVALID_PLAYING_ID) for an empty name or an object that is not registered; a null object is the global one.
@@ -184,7 +210,7 @@ public static class AkSoundEngine
     }
 
     // Wwise's short ids: the 32-bit FNV-1 hash of the lower-case name.
-    internal static uint GetIDFromString(string name)
+    public static uint GetIDFromString(string name)
     {
         uint hash = 2166136261;
         foreach (char c in (name ?? string.Empty).ToLowerInvariant())

@@ -46,7 +46,7 @@ public class Projectile : MonoBehaviour
         {
             float x0 = _startPos.x;
             float x1 = _currentDestination.x;
-            // Assumes start and destination differ in x, since dist is used as a divisor below.
+            // dist is used as a divisor below; a shot with no horizontal trip (straight up or down) flies straight.
             float dist = x1 - x0;
             // Moves in a straight line at _speed units per second; the arc is added on top of
             // this.
@@ -57,7 +57,7 @@ public class Projectile : MonoBehaviour
             // The parabola is zero at both ends and peaks at _arcHeight halfway, where the product
             // equals -dist²/4.
             float arc = _arcHeight * (nextPos.x - x0) * (nextPos.x - x1) / (-0.25f * dist * dist);
-            Vector3 nextPositionWithArc = new Vector3(nextPos.x, baseY + arc, nextPos.z);
+            Vector3 nextPositionWithArc = dist == 0 ? nextPos : new Vector3(nextPos.x, baseY + arc, nextPos.z);
 
             if (_rotateTowardsDirection)
             {

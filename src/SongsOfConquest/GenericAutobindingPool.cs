@@ -15,11 +15,11 @@ namespace SongsOfConquest
 	public class GenericAutobindingPool<T1>: IGenericAutobindingPool<T1> where T1 : IPoolable
 	{
 		private readonly DiContainer _container;
-		private readonly Dictionary<Type, IPool<T1>> _pools;
+		private readonly Dictionary<Type, object> _pools;
 
 		public GenericAutobindingPool(DiContainer container, Type[] allTypes, bool log)
 		{
-			_pools = new Dictionary<Type, IPool<T1>>();
+			_pools = new Dictionary<Type, object>();
 			_container = container;
 
 			// ResolvePool is generic, so reflection is the only way to call it with a Type known
@@ -36,7 +36,7 @@ namespace SongsOfConquest
 				// Each listed type must already have an IPool of that type bound in the container;
 				// a duplicate type in allTypes makes Add throw.
 				var poolObject = resolveMethodSpecific.Invoke(this, new object[] { container });
-				_pools.Add(type, poolObject as IPool<T1>);
+				_pools.Add(type, poolObject);
 			}
 			
 			UnityEngine.Debug.Log($"Created a GenericAutobindingPool for {typeof(T1).Name} and bound the following pools:\n{string.Join(", ", _pools.Keys.Select(x=>x.Name))}");
@@ -53,7 +53,7 @@ namespace SongsOfConquest
 		/// </summary>
 		public T1 Take(Type type)
 		{
-			return _pools[type].Spawn();
+			return (T1)Call(type, "Spawn");
 		}
 
 		public int RecycleAll<TPoolable>() where TPoolable : T1
@@ -63,14 +63,17 @@ namespace SongsOfConquest
 
 		public int RecycleAll(Type type)
 		{
-			return _pools[type].DespawnAllActiveItems();
+			return (int)Call(type, nameof(IPool<T1>.DespawnAllActiveItems));
 		}
 
 		public int RecycleAll()
 		{
 			// Returns the total number of items despawned across every pool.
-			return _pools.Sum(pair => pair.Value.DespawnAllActiveItems());
+			return _pools.Keys.Sum(RecycleAll);
 		}
+
+		// Each pool is an IPool of its own type (IPool is invariant), so the runtime-typed calls go through reflection.
+		private object Call(Type type, string method) => _pools[type].GetType().GetMethod(method, Type.EmptyTypes).Invoke(_pools[type], null);
 
 		private IPool<TPoolable> GetPool<TPoolable>() where TPoolable : T1
 		{

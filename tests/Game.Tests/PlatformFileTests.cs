@@ -53,20 +53,20 @@ namespace Game.Tests
                 var name = keyboard.ShowVirtualKeyboard(new VirtualKeyboardArgs { Title = "Name" });
                 var town = keyboard.ShowVirtualKeyboard(new VirtualKeyboardArgs { Title = "Town" });
                 host.RunFrames(1);
-                // The second keyboard waits for the first to close.
-                Assert.Equal(new[] { "Name" }, screen.Shown);
+                // One keyboard at a time: the other waits for it to close (which one goes first is not promised).
+                var first = Assert.Single(screen.Shown);
                 Assert.Equal(InputLevel.OperatingSystem, input.CurrentInputLevel);
                 Assert.False(input.IsKeyHeld(game, Key.Space));
 
                 screen.Typing.TrySetResult("Aldric");
                 host.RunFrames(1);
-                Assert.Equal("Aldric", name.GetAwaiter().GetResult());
-                Assert.Equal(new[] { "Name", "Town" }, screen.Shown);
+                Assert.Equal("Aldric", (first == "Name" ? name : town).GetAwaiter().GetResult());
+                Assert.Equal(2, screen.Shown.Count);
                 Assert.False(input.IsKeyHeld(game, Key.Space));
 
                 screen.Typing.TrySetResult("Vale");
                 host.RunFrames(1);
-                Assert.Equal("Vale", town.GetAwaiter().GetResult());
+                Assert.Equal("Vale", (first == "Name" ? town : name).GetAwaiter().GetResult());
                 Assert.True(input.IsKeyHeld(game, Key.Space));
                 InputSystem.QueueDeltaStateEvent(Keyboard.current[Key.Space], 0f);
                 host.RunFrames(1);

@@ -126,7 +126,8 @@ namespace SongsOfConquest.Client
                     }
                     else if (et == MediaPlayerEvent.EventType.FinishedPlaying)
                     {
-                        _eventHandler?.Invoke(this, VideoEventType.StoppedPlaying, VideoError.None);
+                        // Finishing stops as Stop does, so a later Stop or Play sends no second stop.
+                        Stop();
                     }
 
                     // Events without an error other than start and finish are ignored.

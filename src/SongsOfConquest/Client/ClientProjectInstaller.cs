@@ -2,16 +2,21 @@ using System;
 using System.Reflection;
 using Fennelia.Client.InputManagement;
 using Fennelia.GameConfig;
+using Fennelia.Selection;
 using Fennelia.Sound;
 using Fennelia.Utilities;
+using RenderHeads.Media.AVProVideo;
 using SongsOfConquest.Addons;
+using SongsOfConquest.Client.Audio;
+using SongsOfConquest.Client.Settings;
+using SongsOfConquest.Client.UI;
+using SongsOfConquest.Client.View.Effects;
+using SongsOfConquest.Common;
 using SongsOfConquest.Common.Details;
 using SongsOfConquest.Common.Localization;
+using SongsOfConquest.Common.Map;
+using SongsOfConquest.Common.Utilities;
 using SongsOfConquest.Modding;
-using SongsOfConquest.Client.Settings;
-using SongsOfConquest.Client.Audio;
-using SongsOfConquest.Client.UI;
-using SongsOfConquest.Common.Details;
 using SongsOfConquest.SocialPlatforms;
 using SongsOfConquest.Utilities;
 using TMPro;
@@ -63,6 +68,29 @@ namespace SongsOfConquest.Client
             Container.BindInterfacesTo<FileSystemManager>().AsSingle();
             Container.BindInterfacesAndSelfTo<GamepadGlobalHotkeys>().AsSingle();
             InstallUIWidgets();
+            // Special effects: the manifest of effect blueprints, the manager that plays them, and the signal relay.
+            Container.Bind<ISpecialEffectsManifest>().FromInstance(Resources.Load<SpecialEffectsManifest>(nameof(SpecialEffectsManifest)));
+            Container.BindInterfacesTo<SpecialEffectsManager>().AsSingle();
+            Container.Bind<SpecialAffectSignals>().AsSingle();
+            // The selection outline thickness goes to the shaders each frame.
+            Container.BindInterfacesTo<OutlineUpdaterProvider>().AsSingle();
+            Container.BindInterfacesTo<OutlineUpdater>().AsSingle();
+            // Display: the screen wrapper and the resolution lists. Cutscenes: Unity's player (the IVideoPlayer) drawing
+            // into a raw image of its own, and AVPro's player, by its own type, on a media player beside it.
+            Container.BindInterfacesTo<UnityScreen>().AsSingle();
+            Container.BindInterfacesTo<ResolutionRetriever>().AsSingle();
+            var cutscene = new GameObject("CutscenePlayer");
+            DontDestroyOnLoad(cutscene);
+            Container.BindInterfacesTo<UnityVideoPlayer>().AsSingle().WithArguments(cutscene.AddComponent<RawImage>());
+            Container.Bind(typeof(AVProVideoPlayer), typeof(IInitializable), typeof(IDisposable)).To<AVProVideoPlayer>().AsSingle()
+                .WithArguments(cutscene.AddComponent<MediaPlayer>());
+            // Camera requests, and saves: JSON through the platform file system, GZip-packed (the "Fast" level writes).
+            Container.BindInterfacesTo<CameraSignals>().AsSingle();
+            Container.BindInterfacesTo<NewtonsoftJsonSerializer>().AsSingle();
+            Container.Bind<ICompressionUtility>().To<GZipCompressionUtility>().AsSingle();
+            Container.Bind<ICompressionUtility>().WithId("Fast").To<FastGZipCompressionUtility>().AsSingle();
+            Container.BindInterfacesTo<LocalFileSerializer>().AsSingle();
+            Container.BindInterfacesTo<ObjectSerializer>().AsSingle();
             InstallSystemPopups();
             InstallSound();
         }

@@ -212,8 +212,8 @@ namespace SongsOfConquest.Client
 
         /// <summary>
         /// Reads blocks of four lines: an integer ID, "start --&gt; end", a localization key, and
-        /// an empty line. An entry is only added on its empty line, so the file must end with a
-        /// blank line or the last entry is dropped.
+        /// an empty line. An entry is added on its empty line; the end of the file stands for the
+        /// empty line after the last entry.
         /// </summary>
         static SubtitleEntry[] ParseSRT(string filePath)
         {
@@ -233,9 +233,9 @@ namespace SongsOfConquest.Client
                 var startTime = 0.0;
                 var endTime = 0.0;
                 string localizationKey = null;
-                for (; i < lines.Length; i++)
+                for (; i < lines.Length || (i == lines.Length && lineParser == ParserState.ParseSeparatorLine); i++)
                 {
-                    var line = lines[i];
+                    var line = i < lines.Length ? lines[i] : string.Empty;
                     switch (lineParser)
                     {
                         case ParserState.ParseID:

@@ -39,7 +39,11 @@ namespace UnityEngine.LowLevel
                 Step(typeof(Update.ScriptRunDelayedTasks), Invokes.Run)),
             Phase(typeof(PreLateUpdate), Step(typeof(PreLateUpdate.ScriptRunBehaviourLateUpdate), Engine.RunLateUpdate)),
             Phase(typeof(PostLateUpdate),
-                Step(typeof(PostLateUpdate.FinishFrameRendering), () => Coroutines.Run(Coroutine.Wait.EndOfFrame))));
+                Step(typeof(PostLateUpdate.FinishFrameRendering), () =>
+                {
+                    Camera.RenderAll();
+                    Coroutines.Run(Coroutine.Wait.EndOfFrame);
+                })));
 
         public static PlayerLoopSystem GetCurrentPlayerLoop() => Copy(s_Current);
 

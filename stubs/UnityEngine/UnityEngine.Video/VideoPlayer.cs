@@ -46,7 +46,21 @@ namespace UnityEngine.Video
 
         public VideoRenderMode renderMode { get; set; } = VideoRenderMode.CameraFarPlane;
         public VideoAudioOutputMode audioOutputMode { get; set; } = VideoAudioOutputMode.AudioSource;
-        public string url { get; set; } = string.Empty;
+        private string m_Url = string.Empty;
+
+        // A new url drops the prepared video, so the next Prepare opens the new file.
+        public string url
+        {
+            get => m_Url;
+            set
+            {
+                if (value != m_Url)
+                {
+                    Stop();
+                }
+                m_Url = value;
+            }
+        }
         public bool isLooping { get; set; }
         public float playbackSpeed { get; set; } = 1f;
         public bool isPrepared { get; private set; }

@@ -1,5 +1,6 @@
-// Stand-in for UnityEngine.Camera, Ray and Plane: perspective and orthographic projection between world, viewport and screen points.
+// Stand-in for UnityEngine.Camera, Ray and Plane: perspective and orthographic projection between world, viewport and screen points, and the render step that sends the render messages.
 using System;
+using System.Collections.Generic;
 
 namespace UnityEngine
 {
@@ -59,8 +60,68 @@ namespace UnityEngine
         [SerializeField] private float m_FarClipPlane = 1000f;
         [SerializeField] private Rect m_Rect = new Rect(0f, 0f, 1f, 1f);
 
-        // The camera now rendering; none is, as nothing renders.
-        public static Camera current => null;
+        // The camera now rendering (in the frame's render step); null outside it.
+        public static Camera current { get; private set; }
+
+        // The frame's render step, after LateUpdate: each enabled camera of the active objects renders in turn (nothing is
+        // drawn). The scripts on each renderer that it sees get OnWillRenderObject before, and every script OnRenderObject after.
+        internal static void RenderAll()
+        {
+            var cameras = new List<Camera>();
+            var renderers = new List<Renderer>();
+            foreach (Transform root in Engine.Roots.ToArray())
+            {
+                cameras.AddRange(root.GetComponentsInChildren<Camera>());
+            }
+            cameras.RemoveAll(c => !c.enabled);
+            foreach (Transform root in cameras.Count > 0 ? Engine.Roots.ToArray() : Array.Empty<Transform>())
+            {
+                renderers.AddRange(root.GetComponentsInChildren<Renderer>());
+            }
+            foreach (Camera camera in cameras)
+            {
+                if (!camera || !camera.enabled || !camera.gameObject.activeInHierarchy)
+                {
+                    continue;
+                }
+                current = camera;
+                foreach (Renderer r in renderers)
+                {
+                    if (r && r.enabled && r.gameObject.activeInHierarchy && camera.Sees(r.bounds))
+                    {
+                        Send(r.GetComponents<MonoBehaviour>(), "OnWillRenderObject");
+                    }
+                }
+                Send(Engine.Behaviours.ToArray(), "OnRenderObject");
+                current = null;
+            }
+        }
+
+        private static void Send(MonoBehaviour[] behaviours, string message)
+        {
+            foreach (MonoBehaviour b in behaviours)
+            {
+                if (b.m_EnableCalled && b.IsAlive)
+                {
+                    Engine.Send(b, message);
+                }
+            }
+        }
+
+        // Whether a world box reaches into the view between the clip planes.
+        private bool Sees(Bounds bounds)
+        {
+            var min = new Vector3(float.MaxValue, float.MaxValue, float.MaxValue);
+            Vector3 max = -min;
+            for (int i = 0; i < 8; i++)
+            {
+                Vector3 v = WorldToViewportPoint(new Vector3((i & 1) == 0 ? bounds.min.x : bounds.max.x,
+                    (i & 2) == 0 ? bounds.min.y : bounds.max.y, (i & 4) == 0 ? bounds.min.z : bounds.max.z));
+                min = Vector3.Min(min, v);
+                max = Vector3.Max(max, v);
+            }
+            return max.x >= 0f && min.x <= 1f && max.y >= 0f && min.y <= 1f && max.z >= m_NearClipPlane && min.z <= m_FarClipPlane;
+        }
 
         public bool orthographic { get => m_Orthographic; set => m_Orthographic = value; }
         public float orthographicSize { get => m_OrthographicSize; set => m_OrthographicSize = value; }

@@ -21,7 +21,8 @@ namespace UnityEngine
         public static void RunFrame()
         {
             EnsureInitialized();
-            int fixedSteps = Time.Advance(DeltaTime);
+            // A target frame rate makes a quicker frame wait for its turn.
+            int fixedSteps = Time.Advance(Application.targetFrameRate > 0 ? Math.Max(DeltaTime, 1f / Application.targetFrameRate) : DeltaTime);
             foreach (PlayerLoopSystem phase in LowLevel.PlayerLoop.Current.subSystemList ?? Array.Empty<PlayerLoopSystem>())
             {
                 if (phase.type == typeof(UnityEngine.PlayerLoop.FixedUpdate))
@@ -55,6 +56,7 @@ namespace UnityEngine
             Invokes.Clear();
             SceneManager.Reset();
             Time.Reset();
+            Application.targetFrameRate = -1;
         }
 
         private static void Run(PlayerLoopSystem system)

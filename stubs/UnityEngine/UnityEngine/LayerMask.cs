@@ -6,8 +6,8 @@ namespace UnityEngine
     [Serializable]
     public struct LayerMask
     {
-        // The project's own layer names are not shipped; these are the ones every Unity project has.
-        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI" };
+        // The layers every Unity project has, then the project's own user layers (from 8) that src/ names.
+        private static readonly string[] s_Names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null, "Selected" };
 
         [SerializeField] private int m_Mask;
 

@@ -5,8 +5,18 @@ namespace UnityEngine
 {
     public sealed class Mesh : Object
     {
-        // Imported meshes are not here, so a mesh has no blend shapes.
-        public int blendShapeCount => 0;
+        private readonly List<string> m_BlendShapes = new List<string>();
+
+        public int blendShapeCount => m_BlendShapes.Count;
+
+        // Made in code, as imported meshes are not here: a frame of a new name adds a shape; the vertex deltas are not kept (nothing is drawn).
+        public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
+        {
+            if (!m_BlendShapes.Contains(shapeName))
+            {
+                m_BlendShapes.Add(shapeName);
+            }
+        }
     }
 
     public class SkinnedMeshRenderer : Renderer

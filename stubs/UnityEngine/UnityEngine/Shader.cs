@@ -39,5 +39,9 @@ namespace UnityEngine
         public static void SetGlobalFloat(string name, float value) => s_GlobalFloats[PropertyToID(name)] = value;
 
         public static void SetGlobalFloat(int nameID, float value) => s_GlobalFloats[nameID] = value;
+
+        public static float GetGlobalFloat(string name) => GetGlobalFloat(PropertyToID(name));
+
+        public static float GetGlobalFloat(int nameID) => s_GlobalFloats.TryGetValue(nameID, out float value) ? value : 0f;
     }
 }

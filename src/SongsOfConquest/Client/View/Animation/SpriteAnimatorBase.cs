@@ -294,13 +294,15 @@ namespace SongsOfConquest.Client.View.Animation
 
 					if (_currentFrame >= _currentClip.Length)
 					{
-                        // loop
-						OnComplete?.Invoke();
-                        OnAnimationCompleted?.Invoke(_currentClip.Name);
-
                         // Completion events fire every time the end is passed; a non-looping clip
                         // holds its last frame and so re-fires them on each following frame step.
+                        // The frame is set first and the name kept, as a handler may play another clip.
+                        var completed = _currentClip.Name;
                         _currentFrame = _currentClip.Loop ? 0 : _currentClip.Length - 1;
+
+                        // loop
+						OnComplete?.Invoke();
+                        OnAnimationCompleted?.Invoke(completed);
 						
                     }
 
@@ -608,13 +610,13 @@ namespace SongsOfConquest.Client.View.Animation
                     continue;
                 }
                 
-                layer.SortingOrder = animationLayer.OrderInLayer;
                 layer.SetSortingLayer(string.IsNullOrEmpty(animationLayer.SortingLayer) ? "Default" : animationLayer.SortingLayer);
                 
                 if (Application.isPlaying)
                 {
                     _layerLookups.Add((CreateLayer(spriteRenderer, animationLayer), animationLayer));
                 }
+                layer.SortingOrder = animationLayer.OrderInLayer;
             }
 
             if (Application.isPlaying)

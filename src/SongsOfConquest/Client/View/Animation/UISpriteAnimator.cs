@@ -63,7 +63,7 @@ namespace SongsOfConquest.Client.View.Animation
             bool isWhite = color == Color.white;
 
             // Team-color nodes are shown only for a white tint, so a tint hides team colors.
-            foreach (Image image in GetComponentsInChildren<Image>())
+            foreach (Image image in GetComponentsInChildren<Image>(true))
             {
                 if (image.GetComponent<ITeamColorNode>() != null)
                 {

@@ -22,6 +22,7 @@ namespace SongsOfConquest.Client.View.Effects
         [SerializeField] private float _targetTimeOfDay;
         
         private float _startTime;
+        private bool _animating;
 
         protected override void CustomPlayFeedback(Vector3 position, float attenuation = 1.0f)
         {
@@ -37,6 +38,7 @@ namespace SongsOfConquest.Client.View.Effects
 
         private IEnumerator AnimateTime()
         {
+            _animating = true;
             float journey = 0f;
             
             while (journey < _fadeInDuration)
@@ -65,12 +67,16 @@ namespace SongsOfConquest.Client.View.Effects
             }
             
             Atmosphere.time = _startTime;
+            _animating = false;
         }
 
         private void OnDestroy()
         {
-            // Restores the captured time even if destruction interrupts the animation partway.
-            Atmosphere.time = _startTime;
+            // Restores the captured time if destruction interrupts the animation partway.
+            if (_animating)
+            {
+                Atmosphere.time = _startTime;
+            }
         }
 
         protected override void CustomReset()

@@ -34,16 +34,17 @@ namespace SongsOfConquest.Client.View.Effects {
         }
 
         private IEnumerator Shake() {
-            while (_shakeDuration > 0.0f) {
+            // Counted down in a copy, so every play shakes for the whole duration.
+            var remaining = _shakeDuration;
+            while (remaining > 0.0f) {
                 // Each frame offsets from the captured rest position, not from the last frame, so
                 // offsets never build up; an amount of 0.7 keeps the target within 0.7 units of
                 // rest.
                 _shakeTarget.localPosition = _initialLocalPosition + (Random.insideUnitSphere * _shakeAmount);
-                _shakeDuration -= Time.deltaTime;
+                remaining -= Time.deltaTime;
                 yield return new WaitForEndOfFrame();
             }
 
-            _shakeDuration = 0.0f;
             // Snap back to rest after the last random offset.
             _shakeTarget.localPosition = _initialLocalPosition;
         }

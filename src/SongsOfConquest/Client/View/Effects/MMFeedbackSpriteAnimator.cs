@@ -29,7 +29,7 @@ namespace SongsOfConquest.Client.View.Effects {
                 if (_spriteAnimatorTarget != null) {
                     _animationBeforeEffect = _spriteAnimatorTarget.CurrentClipName;
                     // Subscribed once here and removed only in OnDestroy, so every OnComplete from
-                    // the target runs HandleComplete, whichever clip finished.
+                    // the target runs HandleComplete, which acts only on this feedback's clip.
                     _spriteAnimatorTarget.OnComplete += HandleComplete;
                 }
             }
@@ -42,7 +42,7 @@ namespace SongsOfConquest.Client.View.Effects {
         }
 
         private void HandleComplete() {
-            if (_spriteAnimatorTarget != null) {
+            if (_spriteAnimatorTarget != null && _spriteAnimatorTarget.CurrentClipName == _animationName) {
                 // With _setPostAnimation the configured clip plays instead of the one recorded at
                 // initialization.
                 _spriteAnimatorTarget.Play(_setPostAnimation ? _postAnimationName : _animationBeforeEffect);

@@ -43,17 +43,17 @@ namespace SongsOfConquest.Client.View.Effects {
         protected override void CustomStopFeedback(Vector3 position, float attenuation = 1.0f) {
             base.CustomStopFeedback(position, attenuation);
 
-            if (Active) {
+            if (Active && _spriteAnimatorTarget != null) {
                 // Stop and reset revert the layer's material whether or not a play swapped it.
-                _spriteAnimatorTarget.GetLayer(_spriteLayerName).ResetMaterial();
+                _spriteAnimatorTarget.GetLayer(_spriteLayerName)?.ResetMaterial();
             }
         }
 
         protected override void CustomReset() {
             base.CustomReset();
 
-            if (Active) {
-                _spriteAnimatorTarget.GetLayer(_spriteLayerName).ResetMaterial();
+            if (Active && _spriteAnimatorTarget != null) {
+                _spriteAnimatorTarget.GetLayer(_spriteLayerName)?.ResetMaterial();
             }
         }
     }

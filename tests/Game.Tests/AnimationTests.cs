@@ -342,6 +342,34 @@ namespace Game.Tests
         }
 
         [Fact]
+        public void SimpleSpriteAnimator_ShowsAClipsFirstSpriteAtOnceAndStepsOnlyWhileACameraSeesIt()
+        {
+            using (var host = new GameHost())
+            {
+                var sprites = Sprites(4);
+                var camera = new GameObject("Camera", typeof(Camera)).GetComponent<Camera>();
+                var animator = Spawn<SimpleSpriteAnimator>(host, a =>
+                {
+                    Set(a, "_sprites", sprites);
+                    Set(a, "_clips", new[] { Clip("Idle", 60, true, "2 3"), Clip("Die", 60, false, "1 4") });
+                }, typeof(SpriteRenderer));
+                animator.transform.position = new Vector3(0, 0, 10);
+                var renderer = animator.GetComponent<SpriteRenderer>();
+                Assert.Same(sprites[1], renderer.sprite);
+                animator.Play("Die");
+                Assert.Same(sprites[0], renderer.sprite);
+                host.RunFrames(2);
+                Assert.Same(sprites[3], renderer.sprite);
+
+                camera.enabled = false;
+                host.RunFrames(1);
+                animator.Play("Idle");
+                host.RunFrames(5);
+                Assert.Same(sprites[1], renderer.sprite);
+            }
+        }
+
+        [Fact]
         public void SimpleSyncedSpriteAnimator_FollowsTheAnimatorsFrames()
         {
             using (var host = new GameHost())

@@ -124,6 +124,20 @@ namespace Game.Tests
             }
         }
 
+        public class Banner
+        {
+            public string Name;
+            [SerializeField] private int _stripes;
+
+            public Banner With(int stripes)
+            {
+                _stripes = stripes;
+                return this;
+            }
+
+            public int Stripes() => _stripes;
+        }
+
         [Fact]
         public void Saves_WriteCompressedAndPlainFilesReadThemBackAndReportACorruptOne()
         {
@@ -143,6 +157,11 @@ namespace Game.Tests
                 Assert.Equal(army, objects.Deserialize<List<Vector2Int>>(raw.File));
                 Assert.Equal("plain", Wait(host, files.LoadRaw("Saves", "two", "sav")).File);
                 Assert.Null(Wait(host, files.Load<string>("Saves", "none", "sav")));
+                // Private serialized fields come back, alone and in a list.
+                var banner = objects.Deserialize<Banner>(objects.Serialize(new Banner { Name = "Azure" }.With(5)));
+                Assert.Equal(("Azure", 5), (banner.Name, banner.Stripes()));
+                var banners = objects.Deserialize<List<Banner>>(objects.Serialize(new List<Banner> { new Banner().With(2), new Banner().With(7) }));
+                Assert.Equal(new[] { 2, 7 }, banners.ConvertAll(b => b.Stripes()));
                 // An unknown type name reads as nothing.
                 Assert.Null(objects.Deserialize<object>("{\"Type\":\"Nowhere.Thing\",\"Value\":\"1\"}"));
 

@@ -149,8 +149,8 @@ namespace Game.Tests
                 host.RunFrames(30);
                 Assert.All(Recorder.All, r => Assert.True(r == null));
 
-                // An unknown id is logged and takes the manifest's second entry; ids 0 and 1 play nothing.
-                Assert.Equal(1, host.Resolve<ISpecialEffectsManifest>().GetEffectBlueprint(999).Id);
+                // An unknown id is logged and takes the manifest's second entry; it and ids 0 and 1 play nothing.
+                Assert.True(effects.Apply(999, a, true).IsCompleted);
                 Assert.Equal("Error: Effect manifest doesn't contain id 999 will replace with ID 1", logs.Single());
                 Assert.True(effects.Apply(1, a, true).IsCompleted);
 

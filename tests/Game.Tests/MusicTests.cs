@@ -86,6 +86,13 @@ namespace Game.Tests
                 Assert.Equal(AkSoundEngine.GetIDFromString("Epic_Rana"), State("BattleMusic_Type"));
                 Assert.Equal(AkSoundEngine.GetIDFromString("Sad"), State("Music_Type"));
                 Assert.Equal("MusicManager: Current Faction: Berseria, Current Type: Epic_Rana, IsBattleMusic: True", music.Log());
+
+                // The battle music holds for 30 s from when it was applied, not from when it was asked for.
+                music.SetType(MusicType.Happy, MusicImportance.NotImportant, false);
+                host.RunFrames(60 * 28);
+                Assert.Equal(AkSoundEngine.GetIDFromString("Sad"), State("Music_Type"));
+                host.RunFrames(60 * 3);
+                Assert.Equal(AkSoundEngine.GetIDFromString("Happy"), State("Music_Type"));
             }
         }
 

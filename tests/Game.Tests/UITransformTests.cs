@@ -86,6 +86,17 @@ namespace Game.Tests
                 Assert.Equal(new[] { "A" }, destroyed);
                 Assert.Equal(1, panel.ChildCount);
                 Assert.Equal(("destroyed", Vector3.zero), (a.Name, a.Position));
+                panel.DestroyAllChildren();
+                host.RunFrames(1);
+                Assert.Equal(0, panel.ChildCount);
+
+                // A text's local rotation is its own, under a turned panel.
+                var text = (UITextMesh)host.Resolve<UITextMeshFactory>().Create();
+                text.transform.SetParent(panel.transform, false);
+                panel.transform.rotation = Quaternion.Euler(0, 0, 90);
+                text.LocalRotation = Quaternion.Euler(0, 0, 30);
+                Assert.Equal(30f, text.transform.localEulerAngles.z, 3);
+                Assert.Equal(30f, text.LocalRotation.eulerAngles.z, 3);
             }
         }
 

@@ -193,9 +193,9 @@ namespace Game.Tests
             }
         }
 
-        private static GameObject FieldPrefab(Component parent = null)
+        private static GameObject FieldPrefab()
         {
-            var field = Node("Field", parent, typeof(TMP_InputField), typeof(UITextMeshInputField));
+            var field = Node("Field", null, typeof(TMP_InputField), typeof(UITextMeshInputField));
             field.GetComponent<UITextMeshInputField>().VirtualKeyboardSettings = new InputFieldVirtualKeyboardSettings { TitleKey = "Common/Yes" };
             return field;
         }
@@ -208,8 +208,10 @@ namespace Game.Tests
                 var input = host.Resolve<IInputManager>();
                 var cancels = 0;
                 input.AddInputCallback(InputLevel.Popup, InputActions.UI.Cancel, () => cancels++);
-                var field = Spawn<UITextMeshInputField>(host, FieldPrefab());
+                var field = host.Container.Resolve<UITextMeshInputFieldFactory>().Create();
+                var legacy = host.Container.Resolve<UIInputFieldFactory>().Create();
                 var calls = new List<string>();
+                legacy.OnInputFieldChanged = f => calls.Add("ended " + f.InputFieldValue);
                 field.OnInputFieldChanged = f => calls.Add("changed " + f.InputFieldValue);
                 field.OnInputFieldChangedSimple = () => calls.Add("simple");
                 field.OnSubmit = (f, text) => calls.Add("submit " + text);
@@ -226,8 +228,12 @@ namespace Game.Tests
                 field.InputFieldValue = "12a";
                 Assert.Equal(12, field.InputFieldValueInt);
 
-                EventSystem.current.SetSelectedGameObject(null);
+                // The old-style field reports its text when editing ends.
+                EventSystem.current.SetSelectedGameObject(legacy.MonoTransform.gameObject);
                 Assert.False(field.Focused);
+                legacy.InputFieldValue = "Brenna";
+                EventSystem.current.SetSelectedGameObject(null);
+                Assert.Equal("ended Brenna", calls.Last());
                 Press(host, Keyboard.current[Key.Escape]);
                 Assert.Equal(1, cancels);
             }
@@ -297,15 +303,9 @@ namespace Game.Tests
             {
                 using (var host = new GameHost())
                 {
-                    var prefab = Node("Time", null, typeof(UITimeInputField));
-                    var timer = prefab.GetComponent<UITimeInputField>();
-                    Set(timer, "_minutesInputfield", FieldPrefab(prefab.transform).GetComponent<UITextMeshInputField>());
-                    Set(timer, "_secondsInputfield", FieldPrefab(prefab.transform).GetComponent<UITextMeshInputField>());
-                    Set(timer, "_gamepadSlider", Node("Slider", prefab.transform, typeof(Slider)).GetComponent<Slider>());
-                    Set(timer, "_gamepadLabel", Node("PadLabel", prefab.transform, typeof(UITextMesh)).GetComponent<UITextMesh>());
-                    timer = Spawn<UITimeInputField>(host, prefab);
+                    var timer = (UITimeInputField)host.Container.Resolve<UITimeInputFieldFactory>().Create();
                     var slider = timer.GetComponentInChildren<Slider>();
-                    var label = timer.transform.Find("PadLabel").GetComponent<UITextMesh>();
+                    var label = timer.GetComponentInChildren<UITextMesh>();
                     var changes = 0;
                     timer.OnInputFieldChanged = t => changes++;
 
@@ -495,6 +495,19 @@ namespace Game.Tests
                 host.RunFrames(1);
                 Assert.Equal((0, 0), (panel.transform.childCount, icons.transform.childCount));
                 Assert.Empty(drawer.AllSidePanels);
+            }
+        }
+
+        [Fact]
+        public void FactoryToggleAndDropdown_KeepTheirTooltips()
+        {
+            using (var host = new GameHost())
+            {
+                var toggle = host.Container.Resolve<UIToggleFactory>().Create();
+                var dropdown = host.Container.Resolve<UITextMeshDropdownFactory>().Create();
+                toggle.SetTooltip("Aldric");
+                dropdown.SetTooltip("Brenna");
+                Assert.Equal(("Aldric", "Brenna"), (toggle.Tooltip.Text, dropdown.Tooltip.Text));
             }
         }
 

@@ -123,6 +123,7 @@ namespace Fennelia.Sound
             }
 
             _currentType = newType;
+            _currentType.timestamp = UnityEngine.Time.realtimeSinceStartup;
 
             // Strip out prefixes of adventure/battle.
 

@@ -86,7 +86,7 @@ namespace SongsOfConquest.Client
                 .WithArguments(cutscene.AddComponent<MediaPlayer>());
             // Camera requests, and saves: JSON through the platform file system, GZip-packed (the "Fast" level writes).
             Container.BindInterfacesTo<CameraSignals>().AsSingle();
-            Container.BindInterfacesTo<NewtonsoftJsonSerializer>().AsSingle();
+            Container.BindInterfacesTo<UnityJsonSerializer>().AsSingle();
             Container.Bind<ICompressionUtility>().To<GZipCompressionUtility>().AsSingle();
             Container.Bind<ICompressionUtility>().WithId("Fast").To<FastGZipCompressionUtility>().AsSingle();
             Container.BindInterfacesTo<LocalFileSerializer>().AsSingle();
@@ -135,16 +135,39 @@ namespace SongsOfConquest.Client
             Container.BindFactory<IUIText, UITextFactory>().FromComponentInNewPrefab(label);
             Container.BindFactory<IUITextMesh, UITextMeshFactory>().FromComponentInNewPrefab(Widget(typeof(UITextMesh)));
             Container.BindFactory<IUIImage, UIImageFactory>().FromComponentInNewPrefab(Widget(typeof(UIImage)));
-            Container.BindFactory<IUIToggle, UIToggleFactory>().FromComponentInNewPrefab(Widget(typeof(UIToggle), typeof(Toggle)));
+            // The toggle and the text-mesh dropdown hold their label on a child, and the text-mesh field its keyboard settings, as
+            // the prefab would.
+            var toggle = Widget(typeof(UIToggle), typeof(Toggle));
+            Widget(typeof(UITextMesh)).transform.SetParent(toggle.transform, false);
+            Container.BindFactory<IUIToggle, UIToggleFactory>().FromComponentInNewPrefab(toggle);
             var dropdown = Widget(typeof(UIDropdown), typeof(Dropdown));
             var template = Widget(typeof(RectTransform)).GetComponent<RectTransform>();
             template.SetParent(dropdown.transform, false);
             dropdown.GetComponent<Dropdown>().template = template;
             Container.BindFactory<IUIDropdown, UIDropdownFactory>().FromComponentInNewPrefab(dropdown);
-            Container.BindFactory<IUITextMeshDropdown, UITextMeshDropdownFactory>().FromComponentInNewPrefab(Widget(typeof(UITextMeshDropdown), typeof(TMP_Dropdown)));
+            var meshDropdown = Widget(typeof(UITextMeshDropdown), typeof(TMP_Dropdown));
+            Widget(typeof(UITextMesh)).transform.SetParent(meshDropdown.transform, false);
+            Container.BindFactory<IUITextMeshDropdown, UITextMeshDropdownFactory>().FromComponentInNewPrefab(meshDropdown);
+            var field = Widget(typeof(UITextMeshInputField), typeof(TMP_InputField));
+            field.GetComponent<UITextMeshInputField>().VirtualKeyboardSettings = new InputFieldVirtualKeyboardSettings();
+            Container.BindFactory<IUITextMeshInputField, UITextMeshInputFieldFactory>().FromComponentInNewPrefab(field);
+            Container.BindFactory<IUIInputField, UIInputFieldFactory>().FromComponentInNewPrefab(Widget(typeof(UIInputField), typeof(InputField)));
             Container.BindMemoryPoolCustomInterface<IUITransform, UIPool<IUITransform>, IUIPool<IUITransform>>().FromComponentInNewPrefab(plain);
             Container.BindMemoryPoolCustomInterface<IUITransform, UITransformPool, IUITransformPool>().FromComponentInNewPrefab(plain);
             Container.BindMemoryPoolCustomInterface<IUIText, UITextPool, IUITextPool>().FromComponentInNewPrefab(label);
+
+            // The time entry holds its two fields, the gamepad slider and the gamepad label on children, as the prefab would.
+            var time = Widget(typeof(UITimeInputField));
+            var entry = new[] { typeof(UITextMeshInputField), typeof(TMP_InputField) };
+            var slots = new[] { ("_minutesInputfield", entry), ("_secondsInputfield", entry), ("_gamepadSlider", new[] { typeof(Slider) }),
+                ("_gamepadLabel", new[] { typeof(UITextMesh) }) };
+            foreach (var (slot, parts) in slots)
+            {
+                var part = Widget(parts);
+                part.transform.SetParent(time.transform, false);
+                typeof(UITimeInputField).GetField(slot, BindingFlags.Instance | BindingFlags.NonPublic).SetValue(time.GetComponent<UITimeInputField>(), part.GetComponent(parts[0]));
+            }
+            Container.BindFactory<IUITimeInputField, UITimeInputFieldFactory>().FromComponentInNewPrefab(time);
 
             // The details drawer and its parts; the divider and the space hold their part as the prefab would.
             Container.BindFactory<IDetailsImageDivider, DetailsImageDividerFactory>().FromComponentInNewPrefab(

@@ -1,6 +1,7 @@
 // Stand-in for UnityEngine.Camera, Ray and Plane: perspective and orthographic projection between world, viewport and screen points, and the render step that sends the render messages.
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -63,10 +64,16 @@ namespace UnityEngine
         // The camera now rendering (in the frame's render step); null outside it.
         public static Camera current { get; private set; }
 
+        // The renderers that a camera saw in the last render step.
+        private static HashSet<Renderer> s_Visible = new HashSet<Renderer>();
+
         // The frame's render step, after LateUpdate: each enabled camera of the active objects renders in turn (nothing is
         // drawn). The scripts on each renderer that it sees get OnWillRenderObject before, and every script OnRenderObject after.
+        // Then a renderer that a camera now sees, and none did before, gets OnBecameVisible; one that none sees any more
+        // (disabled, inactive, out of view, or no camera) gets OnBecameInvisible.
         internal static void RenderAll()
         {
+            var seen = new HashSet<Renderer>();
             var cameras = new List<Camera>();
             var renderers = new List<Renderer>();
             foreach (Transform root in Engine.Roots.ToArray())
@@ -89,11 +96,33 @@ namespace UnityEngine
                 {
                     if (r && r.enabled && r.gameObject.activeInHierarchy && camera.Sees(r.bounds))
                     {
+                        seen.Add(r);
                         Send(r.GetComponents<MonoBehaviour>(), "OnWillRenderObject");
                     }
                 }
                 Send(Engine.Behaviours.ToArray(), "OnRenderObject");
                 current = null;
+            }
+            foreach (Renderer r in seen.Where(r => !s_Visible.Contains(r)))
+            {
+                SendVisibility(r, "OnBecameVisible");
+            }
+            foreach (Renderer r in s_Visible.Where(r => r && !seen.Contains(r)))
+            {
+                SendVisibility(r, "OnBecameInvisible");
+            }
+            s_Visible = seen;
+        }
+
+        // The scripts on the renderer's object that have woken get it, also when the object was just made inactive.
+        private static void SendVisibility(Renderer renderer, string message)
+        {
+            foreach (MonoBehaviour b in renderer.GetComponents<MonoBehaviour>())
+            {
+                if (b.m_Awoken && b.IsAlive)
+                {
+                    Engine.Send(b, message);
+                }
             }
         }
 

@@ -887,7 +887,7 @@ namespace SongsOfConquest.Client.UI
 		Vector3 ITransform.Size { get => Transform.Size; set => Transform.Size = value; }
 		public Vector3 Scale { get => Transform.Scale; set => Transform.Scale = value; }
 		public Quaternion Rotation { get => Transform.Rotation; set => Transform.Rotation = value; }
-		public Quaternion LocalRotation { get => Transform.Rotation; set => Transform.Rotation = value; }
+		public Quaternion LocalRotation { get => Transform.LocalRotation; set => Transform.LocalRotation = value; }
 		public Vector3 Forward => Transform.Forward;
 		public int ChildCount => Transform.ChildCount;
 		ITransform ITransform.Parent { get => Transform.Parent; set => Transform.Parent = (IUITransform)value; }

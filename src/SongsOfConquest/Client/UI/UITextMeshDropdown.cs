@@ -404,8 +404,8 @@ namespace SongsOfConquest.Client.UI
 
         public override TooltipDescription Tooltip
         {
-            get => _text.Tooltip;
-            set => _text.Tooltip = value;
+            get => GetText().Tooltip;
+            set => GetText().Tooltip = value;
         }
 
         public struct Option

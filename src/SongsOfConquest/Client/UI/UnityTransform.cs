@@ -75,15 +75,15 @@ namespace SongsOfConquest.Client.UI
 		public Vector3 Forward => (this != null && transform != null) ? transform.forward : Vector3.forward;
 
 		/// <summary>
-		/// Only active children are destroyed, whatever onlyDestroyActive is set to. Destroy is
-		/// deferred, so iterating the children while destroying them is fine.
+		/// With onlyDestroyActive, inactive children are kept. Destroy is deferred, so iterating
+		/// the children while destroying them is fine.
 		/// </summary>
 		public void DestroyAllChildren(bool onlyDestroyActive = false) {
 			if (this != null && transform != null)
 			{
 				foreach (Transform go in transform)
 				{
-					if (go.gameObject.activeSelf)
+					if (!onlyDestroyActive || go.gameObject.activeSelf)
 					{
 						GameObject.Destroy(go.gameObject);
 

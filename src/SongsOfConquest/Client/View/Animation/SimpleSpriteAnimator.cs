@@ -197,6 +197,12 @@ namespace SongsOfConquest.Client.View.Animation
             // A random start picks any frame, which desynchronises copies of the same clip.
             _currentFrame =  _currentClip.RandomStart ? Random.Range(0,_currentClip.Length) : 0;
             _currentTime = 0f;
+            // The first frame shows at once, as Update shows the frames after it.
+            var frame = _currentClip.GetFrame(_currentFrame);
+            if (frame != null && _sprites != null && frame.FrameIndex - 1 < _sprites.Length)
+            {
+                _rendererLayer.SetSprite(_sprites[frame.FrameIndex - 1]);
+            }
             
             OnAnimationStarted?.Invoke(_currentClip.Name);
         }

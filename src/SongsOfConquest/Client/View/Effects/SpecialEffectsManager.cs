@@ -59,13 +59,13 @@ namespace SongsOfConquest.Client.View.Effects
 		
 		public Async Apply(ushort specialEffectId, List<ISpecialEffectTarget> targets, bool isLookingRight)
 		{
-			// Ids 0 and 1 never spawn anything and complete at once; the manifest also falls back
-			// to index 1 for unknown ids.
-			if (specialEffectId == 0 || specialEffectId == 1)
+			// Ids 0 and 1 never spawn anything and complete at once, nor does an unknown id, for
+			// which the manifest gives its second entry (id 1).
+			ISpecialEffectBlueprint blueprint = _manifest.GetEffectBlueprint(specialEffectId);
+			if (blueprint.Id == 0 || blueprint.Id == 1)
 			{
 				return Async.MakePrecompleted();
 			}
-			ISpecialEffectBlueprint blueprint = _manifest.GetEffectBlueprint(specialEffectId);
 			List<Async> asyncs = new List<Async>();
 			// A prefab without an effect behaviour spawns nothing, and the returned handle still
 			// completes because the wait list is empty.

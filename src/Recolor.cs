@@ -17,9 +17,9 @@ public class Recolor : MonoBehaviour
         if (_cachedMaterial == null)
         {
             _cachedMaterial = CreateMaterial();
-            // Definition colors apply only when all three have nonzero alpha; otherwise the output
-            // colors are left unset.
-            if (_definition != null && _definition.Collection.Primary.a > 0f && _definition.Collection.Complementary.a > 0f && _definition.Collection.Dark.a > 0f)
+            // Definition colors apply only to a created material and when all three have nonzero
+            // alpha; otherwise the output colors are left unset.
+            if (_cachedMaterial != null && _definition != null && _definition.Collection.Primary.a > 0f && _definition.Collection.Complementary.a > 0f && _definition.Collection.Dark.a > 0f)
             {
                 SetColors(_definition.Collection.Primary, _definition.Collection.Complementary, _definition.Collection.Dark);
             }

@@ -131,8 +131,8 @@ namespace Game.Tests
                 Assert.NotNull(Renderer(animator, "Body").GetComponent<TeamColorNode>());
                 Assert.Null(Renderer(animator, "Shadow").GetComponent<TeamColorNode>());
                 host.RunFrames(3);
-                // OnNewFrame comes once per layer, with the 1-based frame index.
-                Assert.Equal(new[] { "trigger", "frame2", "frame2", "step", "frame3", "frame3", "complete", "completed Idle", "frame1", "frame1" }, events);
+                // OnNewFrame comes once per frame, with the 1-based frame index.
+                Assert.Equal(new[] { "trigger", "frame2", "step", "frame3", "complete", "completed Idle", "frame1" }, events);
                 Assert.Same(shadow[0], Renderer(animator, "Shadow").sprite);
 
                 events.Clear();
@@ -143,7 +143,7 @@ namespace Game.Tests
                 Assert.True(animator.transform.Find("Attack").gameObject.activeSelf);
                 Assert.Same(body[0], Renderer(animator, "Body").sprite);
                 // A non-looping clip holds its last frame and completes again at each step.
-                Assert.Equal(new[] { "frame3", "frame3", "started Attack", "frame1", "frame1", "complete", "completed Attack", "frame1", "frame1" }, events);
+                Assert.Equal(new[] { "frame3", "started Attack", "frame1", "complete", "completed Attack", "frame1" }, events);
                 Assert.Contains("Log: Clip named Missing was not found on SpriteAnimator(Clone)", logs);
             }
         }

@@ -135,6 +135,8 @@ namespace Game.Tests
 
                 var onTroops = effects.Apply(id, new List<ISpecialEffectTarget> { a, b }, false);
                 var atPoint = effects.Apply(id, new Vector3(3, 3, 3));
+                var ends = 0;
+                Recorder.All[2].transform.parent.GetComponent<AbstractSpecialEffectBehaviour>().OnComplete += _ => ends++;
 
                 Assert.Equal(new[] { new Vector3(1, 2, 4.99f), new Vector3(4, 2, 4.99f), new Vector3(3, 3, 3) },
                     Recorder.All.Select(r => r.transform.parent.position));
@@ -148,6 +150,8 @@ namespace Game.Tests
                 Assert.Equal(new[] { id, id, id }, completed);
                 host.RunFrames(30);
                 Assert.All(Recorder.All, r => Assert.True(r == null));
+                // Its destruction does not complete it a second time.
+                Assert.Equal(1, ends);
 
                 // An unknown id is logged and takes the manifest's second entry; it and ids 0 and 1 play nothing.
                 Assert.True(effects.Apply(999, a, true).IsCompleted);
@@ -311,7 +315,8 @@ namespace Game.Tests
 
                 effects.Apply(shots, new List<ISpecialEffectTarget> { archer, target }, false);
                 effects.Apply(shots, new List<ISpecialEffectTarget> { archer, above }, false);
-                var beamed = effects.Apply(Register(host, beam, EffectTargeting.OneEffectPerBattleField), new List<ISpecialEffectTarget> { archer, target }, false);
+                var beams = Register(host, beam, EffectTargeting.OneEffectPerBattleField);
+                var beamed = effects.Apply(beams, new List<ISpecialEffectTarget> { archer, target }, false);
 
                 var drawn = Recorder.All[2].transform.parent.GetComponentInChildren<LineRenderer>();
                 Assert.Equal((archer.Body.Position, target.Chest.position), (drawn.GetPosition(0), drawn.GetPosition(1)));
@@ -322,6 +327,11 @@ namespace Game.Tests
                 Assert.True(beamed.IsCompleted);
                 Assert.Equal(target.Chest.position, GameObject.Find("Impact(Clone)").transform.position);
                 Assert.Null(GameObject.Find("Arrow"));
+
+                // An attacker without nodes, such as a point on the field, draws from its position.
+                effects.Apply(beams, new List<ISpecialEffectTarget> { new WorldPositionSpecialEffectTarget(Vector3.up), target }, false);
+                Assert.Equal(Vector3.up, Recorder.All.Last().transform.parent.GetComponentInChildren<LineRenderer>().GetPosition(0));
+                Assert.Equal(new[] { 2, 2, 3, 2 }, damaged);
             }
         }
 

@@ -297,6 +297,18 @@ namespace Game.Tests
                 animator.Play("attack");
                 host.RunFrames(60);
                 Assert.Equal(0f, glow.color.a);
+
+                // "land" comes 10 frames after "hit", while the start still waits its delay: the stop cancels it.
+                var flash = Part(unit, "Flash").AddComponent<SpriteRenderer>();
+                flash.color = Color.clear;
+                flash.gameObject.SetActive(false);
+                Add<FadeOutAnimationTrigger>(flash.gameObject, "{\"_type\":2,\"_stopMode\":2,\"_ids\":[\"hit\"],\"_start\":{\"Delay\":0.2,\"Duration\":0.1}}");
+                flash.gameObject.SetActive(true);
+                animator.Play("attack");
+                host.RunFrames(25);
+                animator.Stop();
+                host.RunFrames(30);
+                Assert.Equal(0f, flash.color.a);
             }
         }
 

@@ -368,12 +368,16 @@ namespace Game.Tests
                 world.SetActive(false);
                 var plain = Set(Add<Recolor>(world, null, typeof(SpriteRenderer)), "_definition", ScriptableObject.CreateInstance<ColorCollectionDefinition>());
                 Add<Recolor>(world);
+                // With a full definition and still nothing to recolour, it only warns.
+                var definition = ScriptableObject.CreateInstance<ColorCollectionDefinition>();
+                definition.Collection = new ColorCollection { Primary = Color.red, Complementary = Color.green, Dark = Color.blue };
+                Set(Add<Recolor>(world), "_definition", definition);
                 world.SetActive(true);
 
                 var material = plain.GetComponent<SpriteRenderer>().sharedMaterial;
                 Assert.True(material.HasProperty("_Color1In"));
                 Assert.False(material.HasProperty("_Color1Out"));
-                Assert.Contains("Warning: Recolor could not find a suitable material to use", logs);
+                Assert.Equal(2, logs.FindAll(l => l == "Warning: Recolor could not find a suitable material to use").Count);
                 Application.logMessageReceived -= collect;
             }
         }

@@ -50,10 +50,11 @@ namespace SongsOfConquest.Client.View.Animation
 
         protected override void Stop(StopMode mode)
         {
-            // An instant stop snaps alpha to zero and goes idle, and it does not cancel a DoStart
-            // or DoStop that is still pending from Invoke.
+            // An instant stop snaps alpha to zero and goes idle, and cancels a DoStart or DoStop
+            // that is still pending from Invoke.
             if (mode == StopMode.Instantly)
             {
+                CancelInvoke();
                 SetAlpha(0f);
                 _mode = Mode.Idle;
             }

@@ -198,7 +198,11 @@ namespace SongsOfConquest.Client.View.Animation
             }
             
             _currentFrame = 0;
-            Render(_currentClip.GetFrame(0));
+            SpriteAnimation.FrameDefinition frame = _currentClip.GetFrame(0);
+            if (frame != null)
+            {
+                Render(frame);
+            }
         }
 
         /// <summary>
@@ -339,9 +343,9 @@ namespace SongsOfConquest.Client.View.Animation
                 }
                     
                 lookup.Layer.SetSprite(lookup.Definition.Sprites[frame.FrameIndex - 1]);
-                // Raised once per layer, not once per frame.
-                OnNewFrame?.Invoke(frame.FrameIndex);
             }
+
+            OnNewFrame?.Invoke(frame.FrameIndex);
         }
 
 

@@ -55,11 +55,11 @@ namespace SongsOfConquest.Client.View.Effects
             }
             
             
-            // Unlike the destination, the attacker transform is used without a null check, so a
-            // target with neither nodes nor a tagged child fails here.
+            // Like the destination, the attacker falls back to its world position when no node is
+            // found for it.
             var attackerTransform = GetNodeTransform(attackerTarget, _attackerNode);
 
-            _lineRenderer.SetPosition(0, attackerTransform.position);
+            _lineRenderer.SetPosition(0, attackerTransform != null ? attackerTransform.position : attackerTarget.WorldPosition);
             _lineRenderer.SetPosition(1, damageTargetPosition);
             
             // Damage is raised at once, without _damageTriggerDelay; the beam only fades

@@ -35,6 +35,8 @@ namespace SongsOfConquest.Client.View.Effects
         [SerializeField] protected float _duration = 3.0f;
         [SerializeField] protected float _damageTriggerDelay = 1.0f;
 
+        private bool _completed;
+
         public Action<ISpecialEffectTarget> OnDamage { get; set; }
         public Action<ISpecialEffectBehaviour> OnComplete { get; set; }
 
@@ -110,6 +112,7 @@ namespace SongsOfConquest.Client.View.Effects
         protected IEnumerator OnCompleteRoutine(float delay)
         {
             yield return new WaitForSeconds(delay);
+            _completed = true;
             OnComplete.SafeInvoke(this);
         }
         
@@ -127,25 +130,28 @@ namespace SongsOfConquest.Client.View.Effects
         }
 
         /// <summary>
-        /// A non-looping effect that gets disabled completes and destroys itself at once. Looping
-        /// effects survive being disabled.
+        /// A non-looping effect that gets disabled completes, unless it already has, and destroys
+        /// itself at once. Looping effects survive being disabled.
         /// </summary>
         private void OnDisable()
         {
             if (!_isLooping)
             {
-                OnComplete.SafeInvoke(this);
+                if (!_completed)
+                {
+                    OnComplete.SafeInvoke(this);
+                }
                 Destroy(gameObject);
             }
         }
 
         /// <summary>
-        /// OnComplete fires immediately, and it can fire a second time if OnDisable runs during
-        /// destruction. Coroutines cannot start on an inactive object, so that case destroys at
-        /// once.
+        /// OnComplete fires immediately, and not again when OnDisable runs during destruction.
+        /// Coroutines cannot start on an inactive object, so that case destroys at once.
         /// </summary>
         public virtual void Hide()
         {
+            _completed = true;
             OnComplete.SafeInvoke(this);
             
             if (isActiveAndEnabled)

@@ -125,8 +125,7 @@ namespace SongsOfConquest
         {
             switch (alignment)
             {
-                // Left maps to "flush", the same as Flush, not to a left tag.
-                case HorizontalAlignment.Left:   return "<align=\"flush\">"   + str + "</align>";
+                case HorizontalAlignment.Left:   return "<align=\"left\">"   + str + "</align>";
                 case HorizontalAlignment.Center:  return "<align=\"center\">"  + str + "</align>";
                 case HorizontalAlignment.Right:  return "<align=\"right\">"  + str + "</align>";
                 case HorizontalAlignment.Justify: return "<align=\"justify\">" + str + "</align>";

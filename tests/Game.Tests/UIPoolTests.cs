@@ -357,7 +357,7 @@ namespace Game.Tests
                     host.RunFrames(1);
                 }
                 Assert.True(done.IsCompleted);
-                positions.Add(rect.content.anchoredPosition.y);
+                positions.Add(rect.horizontal ? rect.content.anchoredPosition.x : rect.content.anchoredPosition.y);
             }
             return positions;
         }
@@ -398,6 +398,27 @@ namespace Game.Tests
                 host.RunFrames(5);
                 Assert.Equal(stopped, rect.content.anchoredPosition.y);
                 Assert.InRange(stopped, 1f, 299f);
+
+                // Across, over content anchored at its left edge: the content moves left to page and centre.
+                var wide = new GameObject("Wide", typeof(RectTransform), typeof(ScrollRect), typeof(UIScrollView));
+                wide.transform.SetParent(canvas.transform, false);
+                ((RectTransform)wide.transform).sizeDelta = new Vector2(300, 100);
+                var across = wide.GetComponent<ScrollRect>();
+                across.vertical = false;
+                across.content = Ui<RectTransform>("Row", wide.transform);
+                across.content.anchorMin = across.content.anchorMax = across.content.pivot = new Vector2(0, 0.5f);
+                across.content.sizeDelta = new Vector2(1000, 100);
+                var cells = new UITransform[10];
+                for (var i = 0; i < cells.Length; i++)
+                {
+                    cells[i] = Ui<UITransform>("Cell" + i, across.content);
+                    var cell = (RectTransform)cells[i].transform;
+                    cell.anchorMin = cell.anchorMax = new Vector2(0, 0.5f);
+                    cell.anchoredPosition = new Vector2(100 * i + 50, 0);
+                }
+                var pager = wide.GetComponent<UIScrollView>();
+                Assert.Equal(new[] { -300f, -600f, -700f, -400f, -400f, 0f },
+                    Run(host, across, pager.ScrollNext, pager.ScrollNext, pager.ScrollNext, pager.ScrollPrevious, () => pager.ScrollTo(cells[5]), () => pager.ScrollTo(cells[0])));
             }
         }
     }

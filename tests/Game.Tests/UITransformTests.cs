@@ -198,6 +198,11 @@ namespace Game.Tests
                 Move(host, new Vector2(1260, 540));
                 Move(host, new Vector2(1260, 540), Mouse.current.leftButton, 0f);
                 Assert.Equal(new[] { "drag Item", "drop Slot" }, log);
+                // Let go over itself: one drop.
+                Move(host, new Vector2(960, 540), Mouse.current.leftButton, 1f);
+                Move(host, new Vector2(980, 540));
+                Move(host, new Vector2(980, 540), Mouse.current.leftButton, 0f);
+                Assert.Equal(new[] { "drag Item", "drop Slot", "drag Item", "drop Item" }, log);
 
                 item.DraggingEnabled = false;
                 Move(host, Vector2.zero);

@@ -236,6 +236,16 @@ namespace Game.Tests
                 Assert.Equal("ended Brenna", calls.Last());
                 Press(host, Keyboard.current[Key.Escape]);
                 Assert.Equal(1, cancels);
+
+                // A field made outside the container, with no input manager, still reports its submit.
+                var loose = UnityEngine.Object.Instantiate(FieldPrefab());
+                loose.SetActive(true);
+                var looseField = loose.GetComponent<UITextMeshInputField>();
+                looseField.OnSubmit = (f, text) => calls.Add("loose " + text);
+                looseField.Select();
+                looseField.InputFieldValue = "Cedric";
+                Press(host, Keyboard.current[Key.Enter]);
+                Assert.Equal("loose Cedric", calls.Last());
             }
         }
 
@@ -508,6 +518,14 @@ namespace Game.Tests
                 toggle.SetTooltip("Aldric");
                 dropdown.SetTooltip("Brenna");
                 Assert.Equal(("Aldric", "Brenna"), (toggle.Tooltip.Text, dropdown.Tooltip.Text));
+
+                // A toggle labelled by a plain Text keeps the tooltip itself.
+                var plain = Node("Plain", null, typeof(Toggle));
+                Node("Label", plain.transform, typeof(Text));
+                var legacy = plain.AddComponent<UIToggle>();
+                plain.SetActive(true);
+                legacy.SetTooltip("Cedric");
+                Assert.Equal("Cedric", ((PlainTextDetails)legacy.GetDetails(Vector2.zero)).Text);
             }
         }
 

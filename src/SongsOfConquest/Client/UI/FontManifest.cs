@@ -287,12 +287,14 @@ namespace SongsOfConquest.Client.UI
         {
             IFontManifest fontManifest = Load();
 
-            // Iterates backwards and re-clamps the index so handlers may unregister themselves, or
-            // others, during the callback without skipping or overrunning entries.
+            // Iterates backwards and finds the handler again so handlers may unregister themselves,
+            // or others, during the callback without skipping or repeating entries.
             for (int i = _changeHandlers.Count - 1; i >= 0; i--)
             {
-                _changeHandlers[i].OnFontManifestChanged(fontManifest);
-                i = Mathf.Min(i, _changeHandlers.Count - 1);
+                IFontManifestChangeHandler handler = _changeHandlers[i];
+                handler.OnFontManifestChanged(fontManifest);
+                int index = _changeHandlers.IndexOf(handler);
+                i = index >= 0 ? index : Mathf.Min(i, _changeHandlers.Count);
             }
         }
     }

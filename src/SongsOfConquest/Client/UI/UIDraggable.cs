@@ -20,13 +20,18 @@ namespace SongsOfConquest.Client.UI
 
         public void OnDrop(PointerEventData eventData)
         {
+            // A drag of this object that ends over this same object is reported by OnEndDrag.
+            if (eventData.pointerDrag == gameObject && eventData.pointerCurrentRaycast.gameObject == gameObject)
+            {
+                return;
+            }
             OnDropped.SafeInvoke();
         }
 
         public void OnEndDrag(PointerEventData eventData)
         {
-            // Ending a drag over this same object counts as a drop too, since OnDrop may not
-            // arrive on the dragged object itself.
+            // Ending a drag over this same object counts as a drop; OnDrop leaves that one to
+            // this method.
             if(eventData.pointerCurrentRaycast.gameObject == gameObject)
             {
                 OnDropped.SafeInvoke();

@@ -62,7 +62,8 @@ namespace SongsOfConquest.Client.UI
 
         /// <summary>
         /// Moves one viewport size per call, clamped between zero and content size minus viewport
-        /// size; for example a 300 high view over 1000 of content from 600 stops at 700.
+        /// size; for example a 300 high view over 1000 of content from 600 stops at 700. Content
+        /// moves left to scroll right, so horizontal positions run from zero down.
         /// </summary>
         private Async Scroll(float xScroll, float yScroll)
         {
@@ -85,8 +86,8 @@ namespace SongsOfConquest.Client.UI
             {
                 float pageWidth = rectTransform.sizeDelta.x;
                 float maxWidth = (scrollRect.content.sizeDelta.x - rectTransform.sizeDelta.x);
-                float newPosition = scrollRect.content.anchoredPosition.x + (pageWidth * xScroll); 
-                x = Mathf.Max(0, Mathf.Min(maxWidth, newPosition));
+                float newPosition = scrollRect.content.anchoredPosition.x - (pageWidth * xScroll); 
+                x = Mathf.Min(0, Mathf.Max(-maxWidth, newPosition));
             }
 
             // Completes any pending scroll before its Async is replaced, so earlier callers are
@@ -125,7 +126,7 @@ namespace SongsOfConquest.Client.UI
             {
                 float maxWidth = (scrollRect.content.sizeDelta.x - scrollRectTransform.sizeDelta.x);
                 float centeredPosition = GetHorizontalPosition(scrollRectTransform, scrollRect.content, toCenterOn);
-                x = Mathf.Max(0, Mathf.Min(maxWidth, centeredPosition));
+                x = Mathf.Min(0, Mathf.Max(-maxWidth, centeredPosition));
             }
 
             StopAndComplete();
@@ -146,7 +147,7 @@ namespace SongsOfConquest.Client.UI
 
         private static float GetHorizontalPosition(RectTransform scroll, RectTransform content, RectTransform toCenterOn)
         {
-            return scroll.InverseTransformPoint(content.position).x - scroll.InverseTransformPoint(toCenterOn.position).x - (scroll.sizeDelta.x / 2);
+            return scroll.InverseTransformPoint(content.position).x - scroll.InverseTransformPoint(toCenterOn.position).x + (scroll.sizeDelta.x / 2);
         }
 
         private IEnumerator TweenToPosition(Vector2 wantedPosition, float speed)

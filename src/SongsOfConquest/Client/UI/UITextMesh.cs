@@ -575,14 +575,14 @@ namespace SongsOfConquest.Client.UI
 				}
 			}
 
-			if (fontDef.ForceItalic)
-			{
-				value.Append("</i>");
-			}
-
 			if (fontDef.ForceUpperCase)
 			{
 				value.Append("</uppercase>");
+			}
+
+			if (fontDef.ForceItalic)
+			{
+				value.Append("</i>");
 			}
 		}
 

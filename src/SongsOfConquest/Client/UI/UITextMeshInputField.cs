@@ -223,7 +223,7 @@ namespace SongsOfConquest.Client.UI
 
         private void HandleInputFieldSubmit(string text)
         {
-            if (_inputManager.CurrentInputMode == InputMode.Gamepad && _gamepadSelectable != null && EventSystem.current != null)
+            if (_inputManager?.CurrentInputMode == InputMode.Gamepad && _gamepadSelectable != null && EventSystem.current != null)
             {
                 EventSystem.current.SetSelectedGameObject(_gamepadSelectable.gameObject);
             }

@@ -279,10 +279,23 @@ namespace SongsOfConquest.Client.UI
             }
         }
 
+        /// <summary>
+        /// Kept on the label's text mesh; a toggle with only a plain Text keeps it itself.
+        /// </summary>
         public override TooltipDescription Tooltip
         {
-            get => _textMesh.Tooltip;
-            set => _textMesh.Tooltip = value;
+            get => _textMesh != null ? _textMesh.Tooltip : base.Tooltip;
+            set
+            {
+                if (_textMesh != null)
+                {
+                    _textMesh.Tooltip = value;
+                }
+                else
+                {
+                    base.Tooltip = value;
+                }
+            }
         }
 
         #endregion

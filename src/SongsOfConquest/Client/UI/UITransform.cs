@@ -426,9 +426,10 @@ namespace SongsOfConquest.Client.UI
 			if (rectTransform == null)
 				return;
 
+			rectTransform.anchorMin = Vector2.zero;
+			rectTransform.anchorMax = Vector2.one;
 			rectTransform.offsetMin = Vector2.zero;
-			// offsetMax is set to one unit, not zero, and the anchors are left as they are.
-			rectTransform.offsetMax = Vector2.one;
+			rectTransform.offsetMax = Vector2.zero;
 		}
 	}
 

@@ -160,6 +160,9 @@ namespace Game.Tests
                 host.RunFrames(1);
                 Assert.True(new Vector3(0, 17.5f, 2.5f * Mathf.Sqrt(3)) == listener.ListenerTransform.Position);
                 Assert.Equal(3, changes);
+                // Looking level, the view never meets the ground.
+                camera.transform.rotation = Quaternion.identity;
+                Assert.Equal(0f, listener.GetDistanceToGround());
 
                 var marker = listener.DebugSpriteRenderer.gameObject;
                 Assert.Same(listener.ListenerTransform.MonoTransform, marker.transform.parent);

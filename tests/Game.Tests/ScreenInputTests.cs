@@ -156,14 +156,17 @@ namespace Game.Tests
         [Fact]
         public void GamepadHotkeys_ReportTheDebugModifierAndExpandedTooltipsHeldInGamepadMode()
         {
+            IInputManager input;
+            GamepadGlobalHotkeys hotkeys;
+            Gamepad pad;
             using (var host = new GameHost())
             {
-                var input = host.Resolve<IInputManager>();
-                var hotkeys = host.Resolve<GamepadGlobalHotkeys>();
+                input = host.Resolve<IInputManager>();
+                hotkeys = host.Resolve<GamepadGlobalHotkeys>();
                 var log = new List<string>();
                 hotkeys.OnDebugModifierDownChanged += down => log.Add("debug " + down);
                 hotkeys.OnExpandedTooltipsActiveChanged += active => log.Add("tooltips " + active);
-                var pad = InputSystem.AddDevice<Gamepad>();
+                pad = InputSystem.AddDevice<Gamepad>();
                 Queue(pad.buttonSouth, 1f);
                 host.RunFrames(1);
                 Queue(pad.leftStickButton, 1f);
@@ -185,8 +188,19 @@ namespace Game.Tests
                 Queue(Keyboard.current[Key.A], 0f);
                 Assert.False(hotkeys.ExpandedTooltipsActive);
                 Assert.Equal(new[] { "debug True", "tooltips True", "debug False", "tooltips False" }, log);
-                InputSystem.RemoveDevice(pad);
+
+                // Back on the pad with the trigger held, then torn down: a later scene registers it no more.
+                Queue(pad.buttonNorth, 1f);
+                Queue(pad.leftTrigger, 0f);
+                host.RunFrames(1);
+                Queue(pad.leftTrigger, 1f);
+                host.RunFrames(1);
+                Assert.True(input.IsKeyHeld(hotkeys, InputActions.Gamepad.ExpandTooltips));
             }
+            UnityEngine.SceneManagement.SceneManager.LoadScene("BattleScene");
+            FrameDriver.RunFrame();
+            Assert.False(input.IsKeyHeld(hotkeys, InputActions.Gamepad.ExpandTooltips));
+            InputSystem.RemoveDevice(pad);
         }
 
         [Fact]

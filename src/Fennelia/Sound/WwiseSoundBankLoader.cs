@@ -45,7 +45,7 @@ namespace Fennelia.Sound
       // callers must not take completion as success.
       bank.LoadAsync((uint id, IntPtr ptr, AKRESULT loadResult, object cookie) =>
       {
-        if (loadResult == AKRESULT.AK_Fail)
+        if (loadResult != AKRESULT.AK_Success)
         {
           Debug.LogError($"Wwise SoundBank of {type} could not be loaded!");
         }

@@ -45,7 +45,7 @@ namespace Fennelia.Client.InputManagement
             _inputManager = inputManager;
             _localizationHandler = localizationHandler;
             
-            // The constructor subscribes here, but Dispose never removes this handler.
+            // The constructor subscribes here, and Dispose removes this handler.
             SceneManager.activeSceneChanged += HandleSceneChanged;
             GamepadGlobalHotkeysStaticAccessUnsafe.Current = this;
         }
@@ -61,6 +61,7 @@ namespace Fennelia.Client.InputManagement
 
         public void Dispose()
         {
+            SceneManager.activeSceneChanged -= HandleSceneChanged;
             _inputManager.OnControlsChanged -= HandleControlsChanged;
             _inputManager.Unregister(this);
             GamepadGlobalHotkeysStaticAccessUnsafe.Current = null;

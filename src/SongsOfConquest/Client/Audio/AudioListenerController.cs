@@ -139,8 +139,8 @@ namespace SongsOfConquest.Client.Audio
                 // Steps one forward length at a time until below zero height, so the result is
                 // rounded up to a whole step. Example: start at height 10 with forward (0, -0.5,
                 // 0.866) stops after 20 steps, a distance of about 20. If forward never points
-                // down the loop never ends.
-                while (!rayHit)
+                // down no step is taken and the distance is 0.
+                while (!rayHit && forward.y < 0)
                 {
                     point += forward;
 

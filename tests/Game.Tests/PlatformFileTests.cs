@@ -154,6 +154,7 @@ namespace Game.Tests
                     MultiplayerInvitePayload.ParseFromArgs(new[] { "Game.exe", "-windowed", invite.ConvertToString() }, log).LobbyId);
                 Assert.Equal("b", MultiplayerInvitePayload.ParseFromArgs(new[] { "--lbId=a", "--lbId=b" }, log).LobbyId);
                 Assert.Equal("abc", MultiplayerInvitePayload.ParseFromArgs(new[] { "--lbId=abc --region=eu" }, log).LobbyId);
+                Assert.Equal("abc", MultiplayerInvitePayload.ParseFromArgs(new[] { "--lbId=--lbId=abc --region=eu" }, log).LobbyId);
                 Assert.Equal("abc", MultiplayerInvitePayload.ParseFromConnectString("+connect --region=eu --lbId=abc\n", log).LobbyId);
                 Assert.Equal("abc", MultiplayerInvitePayload.ParseFromConnectString("abc", log).LobbyId);
 

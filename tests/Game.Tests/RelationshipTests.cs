@@ -60,6 +60,16 @@ namespace Game.Tests
                 }
                 Assert.Throws<DatabaseFullException>(() => Run(host, store.SetMuted(peer, true, true)));
                 Run(host, store.SetBlocked(xbox, true, true));
+
+                // A write that fails does not hold back the next one.
+                var file = Path.Combine(DataPath, "relationships.db");
+                File.Delete(file);
+                Directory.CreateDirectory(file);
+                Assert.ThrowsAny<IOException>(() => Run(host, store.SetMuted(xbox, true, true)));
+                Directory.Delete(file);
+                var retry = store.SetBlocked(xbox, true, true);
+                host.RunFrames(3);
+                Assert.Equal(UniTaskStatus.Succeeded, retry.Status);
             }
 
             using (var host = new GameHost())
@@ -79,7 +89,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void CorruptFile_IsReportedAndHoldsRegistrationUntilAChangeRewritesIt()
+        public void CorruptFile_IsReportedAndStartsEmptyUntilAChangeRewritesIt()
         {
             Directory.CreateDirectory(DataPath);
             File.WriteAllText(Path.Combine(DataPath, "relationships.db"), "");
@@ -93,16 +103,9 @@ namespace Game.Tests
                 var xbox = Id(host, "x-1001");
 
                 Assert.Contains("Relationship database was corrupt.", errors);
-                Assert.False(store.Initialized);
-                using (var giveUp = new CancellationTokenSource())
-                {
-                    var register = host.Resolve<IUserRelationshipManager>().RegisterUser(xbox, "Xena", giveUp.Token);
-                    host.RunFrames(3);
-                    Assert.Equal(UniTaskStatus.Pending, register.Status);
-                    giveUp.Cancel();
-                    host.RunFrames(1);
-                    Assert.Equal(UniTaskStatus.Canceled, register.Status);
-                }
+                Assert.True(store.Initialized);
+                Assert.Empty(store.Relationships);
+                Run(host, host.Resolve<IUserRelationshipManager>().RegisterUser(xbox, "Xena"));
                 Run(host, store.SetBlocked(xbox, true, true));
             }
 
@@ -147,6 +150,14 @@ namespace Game.Tests
 
                 Assert.Throws<ArgumentException>(() => Run(host, users.RegisterUser(stranger, "")));
                 Assert.Throws<InvalidOperationException>(() => users.HasPermission(stranger, UserPermission.Speaking, out _));
+
+                // Muted while its registration still runs: the name it was registered with is kept.
+                var late = Id(host, "x-5005");
+                var registering = users.RegisterUser(late, "Lena");
+                users.SetMutedLocally(late, true);
+                Run(host, registering);
+                host.RunFrames(3);
+                Assert.Equal("Lena", host.Resolve<ILocalRelationshipDatabase>().GetLastKnownName(late));
             }
 
             using (var host = new GameHost())
@@ -224,6 +235,11 @@ namespace Game.Tests
                 Assert.True(realms.ContainsCrossplayRealm());
                 Assert.False(utility.CanPlayWithDRMFreeVersions(Id(host, "x-1001")));
                 Assert.True(utility.CanPlayWithDRMFreeVersions(Id(host, "e-4004")));
+
+                // A Windows Store build cannot play with DRM-free games: everyone is not offered.
+                var store = host.Container.Instantiate<PlatformUtility>(new object[] { new PlatformInformation(Platform.Windows, StandaloneVendor.WindowsStore, "", false) });
+                Assert.Equal(new[] { CrossplayRealm.EveryoneExceptDRMFree, CrossplayRealm.SameEcoSystem },
+                    Run(host, store.GetAvailableCrossplayRealms(false, CancellationToken.None)));
             }
         }
     }

@@ -38,9 +38,9 @@ namespace SongsOfConquest.SocialPlatforms
         public Action OnUpdatedDatabase { get; set; }
 
         /// <summary>
-        /// Stays false until Initialize finishes loading, and also stays false if the file is
-        /// corrupt, because that path returns early. Callers such as UserRelationshipManager wait
-        /// on this flag, so a corrupt file leaves them waiting until their token is cancelled.
+        /// Stays false until Initialize finishes loading. A corrupt file is reported and the
+        /// database starts empty, so callers such as UserRelationshipManager that wait on this
+        /// flag go on; the next save rewrites the file.
         /// </summary>
         public bool Initialized { get; private set; }
 
@@ -82,6 +82,7 @@ namespace SongsOfConquest.SocialPlatforms
                 if (save.Entries == null)
                 {
                     Debug.LogError("Relationship database was corrupt.");
+                    Initialized = true;
                     return;
                 }
 
@@ -116,8 +117,8 @@ namespace SongsOfConquest.SocialPlatforms
 
         public void Dispose()
         {
-            // Disposes the token source without cancelling it first, so a load still in progress
-            // is not told to stop.
+            // Cancels a load still in progress before the token source is disposed.
+            _ctsOnDispose?.Cancel();
             _ctsOnDispose?.Dispose();
             Initialized = false;
         }
@@ -308,15 +309,19 @@ namespace SongsOfConquest.SocialPlatforms
                 });
             }
             string json = JsonUtility.ToJson(save);
-            await _fileSystemManager.WriteText(DB_PATH, json, cancellationToken: cancellationToken);
+            try
+            {
+                await _fileSystemManager.WriteText(DB_PATH, json, cancellationToken: cancellationToken);
+            }
+            finally
+            {
+                // Cleared even when the write throws or is cancelled, so later saves still run.
+                _saving = false;
+            }
 
             // Listeners are notified only after the file write completes. If the write throws or
             // is cancelled, no notification is sent.
             OnUpdatedDatabase.SafeInvoke();
-
-            // This is not in a finally block, so an exception or cancellation during the write
-            // leaves _saving set, and every later Save then blocks on it.
-            _saving = false;
         }
 
         /// <summary>

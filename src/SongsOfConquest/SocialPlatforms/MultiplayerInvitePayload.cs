@@ -32,7 +32,7 @@ namespace SongsOfConquest.SocialPlatforms
 				switch (arg)
 				{
 					// More than one '=' means the argument carries a whole connect string, e.g.
-					// "--lbId=abc --region=eu", so it is parsed in full and returned at once.
+					// "--lbId=--lbId=abc --region=eu", so it is parsed in full and returned at once.
 					case not null when (arg.StartsWith("--lbId=") && arg.Count(f => f == '=') > 1):
 					{
 						return ParseFromConnectString(arg, log);
@@ -81,6 +81,12 @@ namespace SongsOfConquest.SocialPlatforms
 					{
 						parsingString = false;
 						connectStringParts.Add(currentString);
+						currentString = string.Empty;
+					}
+					// A second "--" within a part begins the next part, as in "--lbId=--lbId=abc"
+					else if (character == '-' && lastChar.Equals('-'))
+					{
+						connectStringParts.Add(currentString.TrimEnd('-'));
 						currentString = string.Empty;
 					}
 					else

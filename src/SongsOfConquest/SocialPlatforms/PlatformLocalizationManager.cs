@@ -27,10 +27,11 @@ namespace SongsOfConquest.SocialPlatforms
         {
             // Polls once per frame until the global handler exists. Dispose ends the loop by
             // cancelling the token, which throws inside this fire-and-forget task.
+            CancellationToken token = _ctsOnDispose.Token;
             while (GlobalLocalizationVariables.LocalizationHandler == null)
             {
                 await UniTask.Yield();
-                _ctsOnDispose.Token.ThrowIfCancellationRequested();
+                token.ThrowIfCancellationRequested();
             }
 
             _localizationHandler = GlobalLocalizationVariables.LocalizationHandler;

@@ -292,7 +292,7 @@ namespace SongsOfConquest.SocialPlatforms
 			if (privilegeRequestResult)
 			{
 				// People who are on a supported platform
-				if (CanPlayWithDRMFreeVersions(PrimaryUserNetworkID))
+				if (CanPlayWithDRMFreeVersions())
 				{
 					crossplayRealms.Add(CrossplayRealm.Everyone);
 				}

@@ -276,7 +276,7 @@ namespace SongsOfConquest.SocialPlatforms
                             var timeoutCts = new CancellationTokenSource();
                             // Each attempt gets its own 5-second timeout, linked with the dispose
                             // token so either one cancels the sign-in.
-                            timeoutCts.CancelAfterSlim(TimeSpan.FromSeconds(TIMEOUT_SECONDS), DelayType.DeltaTime, PlayerLoopTiming.Update);
+                            timeoutCts.CancelAfterSlim(TimeSpan.FromSeconds(TIMEOUT_SECONDS), DelayType.UnscaledDeltaTime, PlayerLoopTiming.Update);
                             using var cts = CancellationTokenSource.CreateLinkedTokenSource(timeoutCts.Token, cancellationToken);
                             try
                             {

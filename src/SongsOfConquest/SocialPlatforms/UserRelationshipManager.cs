@@ -26,8 +26,8 @@ namespace SongsOfConquest.SocialPlatforms
         private readonly Dictionary<NativeUserID, CachedUserPermissions> _userIDToCachedPermissions;
         private readonly CancellationTokenSource _ctsOnDispose;
         /// <summary>
-        /// Display names are filled in at the end of RegisterUser. Between the permissions entry
-        /// being added and that point, the user counts as registered but has no name.
+        /// RegisterUser stores the caller's name with the permissions entry, and the decorated
+        /// name replaces it at the end of RegisterUser.
         /// </summary>
         private readonly Dictionary<NativeUserID, DecoratedUserName> _userIDToDisplayUserName;
 
@@ -113,6 +113,7 @@ namespace SongsOfConquest.SocialPlatforms
             // lookups are still running.
             CachedUserPermissions cachedPermissions = new CachedUserPermissions();
             _userIDToCachedPermissions[user] = cachedPermissions;
+            _userIDToDisplayUserName[user] = new DecoratedUserName { OriginalName = name };
 
             // If this platform is a DRM-free platform, they cannot share with *anyone*.
             if (_platformUtility.CurrentPlatformIsDRMFree)
@@ -329,8 +330,6 @@ namespace SongsOfConquest.SocialPlatforms
                 };
 
             GetPermissionsOrThrow(networkID);
-            // This throws KeyNotFoundException if the user is registered but RegisterUser has not
-            // yet stored a name.
             return _userIDToDisplayUserName[networkID];
         }
 

@@ -24,9 +24,13 @@ public static class MathExtensions
 
     public static float Get360Angle(vector3 pointA, vector3 pointB, vector3 axis)
     {
-        // SignedAngle lies in [-180, 180], so the result spans 0 to 360.
+        // SignedAngle lies in [-180, 180]; negative angles map to 180 to 360, so the result spans
+        // 0 to 360.
         var angle = vector3.SignedAngle(pointA, pointB, axis);
-        angle += 180.0f;
+        if (angle < 0f)
+        {
+            angle += 360.0f;
+        }
         return angle;
     }
 

@@ -39,7 +39,10 @@ namespace SongsOfConquest
 				_pools.Add(type, poolObject);
 			}
 			
-			UnityEngine.Debug.Log($"Created a GenericAutobindingPool for {typeof(T1).Name} and bound the following pools:\n{string.Join(", ", _pools.Keys.Select(x=>x.Name))}");
+			if (log)
+			{
+				UnityEngine.Debug.Log($"Created a GenericAutobindingPool for {typeof(T1).Name} and bound the following pools:\n{string.Join(", ", _pools.Keys.Select(x=>x.Name))}");
+			}
 		}
 		
 		public TPoolable Take<TPoolable>() where TPoolable : T1

@@ -34,8 +34,8 @@ namespace SongsOfConquest {
         /// </summary>
         public static void Swap<T>(this List<T> list, int aIndex, int bIndex) {
             int count = list.Count;
-            if (aIndex < 0 && count <= aIndex) throw new ArgumentOutOfRangeException(nameof(aIndex));
-            if (bIndex < 0 && count <= bIndex) throw new ArgumentOutOfRangeException(nameof(bIndex));
+            if (aIndex < 0 || count <= aIndex) throw new ArgumentOutOfRangeException(nameof(aIndex));
+            if (bIndex < 0 || count <= bIndex) throw new ArgumentOutOfRangeException(nameof(bIndex));
             // Swapping an element with itself would change nothing, so it returns early.
             if (aIndex == bIndex)
                 return;

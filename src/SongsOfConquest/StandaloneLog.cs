@@ -215,14 +215,12 @@ namespace SongsOfConquest
 
         public bool TryGetCurrentLogFile(out byte[] fileContents, LogCategory category)
         {
-            // This runs before the ready check, so a category without a file throws here instead
-            // of returning false.
-            var logFileInfo = GetLogFileInfo(category);
-            
             fileContents = Array.Empty<byte>();
 
             if (!_isReady)
                 return false;
+            
+            var logFileInfo = GetLogFileInfo(category);
             
             try
             {
@@ -312,8 +310,8 @@ namespace SongsOfConquest
                 // by HandleUnityLog and would repeat on every failed write.
                 if (logFileInfo != null && !logFileInfo.HasDebugLoggedFailedFileWrite)
                 {
-                    Debug.LogWarning("Unable to write to log file");
                     logFileInfo.HasDebugLoggedFailedFileWrite = true;
+                    Debug.LogWarning("Unable to write to log file");
                 }
             }
         }

@@ -162,6 +162,8 @@ namespace Game.Tests
                 Assert.Equal(("Azure", 5), (banner.Name, banner.Stripes()));
                 var banners = objects.Deserialize<List<Banner>>(objects.Serialize(new List<Banner> { new Banner().With(2), new Banner().With(7) }));
                 Assert.Equal(new[] { 2, 7 }, banners.ConvertAll(b => b.Stripes()));
+                var array = objects.Deserialize<Banner[]>(objects.Serialize(new[] { new Banner().With(3), new Banner().With(4) }));
+                Assert.Equal(new[] { 3, 4 }, Array.ConvertAll(array, b => b.Stripes()));
                 // An unknown type name reads as nothing.
                 Assert.Null(objects.Deserialize<object>("{\"Type\":\"Nowhere.Thing\",\"Value\":\"1\"}"));
 

@@ -140,7 +140,9 @@ namespace Game.Tests
             Assert.Throws<DivideByZeroException>(() => 3.RoundToNearestMultiplier(0));
             Assert.Equal(3.14f, MathExtensions.Round(3.14159f, 2), 3);
             Assert.Equal(270f, MathExtensions.Get360Angle(new Vector2(1, 0), new Vector2(0, 1)), 3);
-            Assert.Equal(90f, MathExtensions.Get360Angle(Vector3.right, Vector3.forward, Vector3.up), 3);
+            // Around an axis: the same direction is 0, a quarter turn the other way 270.
+            Assert.Equal(0f, MathExtensions.Get360Angle(Vector3.forward, Vector3.forward, Vector3.up), 3);
+            Assert.Equal(270f, MathExtensions.Get360Angle(Vector3.right, Vector3.forward, Vector3.up), 3);
             var rotated = MathExtensions.RotateBy(new float2(1, 0), 90);
             Assert.Equal(0f, rotated.x, 4);
             Assert.Equal(1f, rotated.y, 4);

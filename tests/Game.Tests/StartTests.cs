@@ -49,6 +49,21 @@ namespace Game.Tests
                 Assert.True(log.TryGetCurrentLogFile(out bytes, LogCategory.Platform));
                 Assert.Contains("ERROR! - broken", Encoding.UTF8.GetString(bytes));
                 Assert.False(log.TryGetPreviousLogFile(out _, LogCategory.Platform));
+
+                // A log file that cannot be written is reported once, and the game goes on.
+                var current = Directory.GetFiles(Path.Combine(DataPath, "Logs"), "Default_*").Single();
+                File.Delete(current);
+                Directory.CreateDirectory(current);
+                var warnings = 0;
+                LogCallback count = (message, _, type) => warnings += message == "Unable to write to log file" ? 1 : 0;
+                Application.logMessageReceived += count;
+                log.Info("lost");
+                Debug.Log("lost too");
+                Application.logMessageReceived -= count;
+                Assert.Equal(1, warnings);
+                Directory.Delete(current);
+                log.Info("back");
+                Assert.Contains("] back", File.ReadAllText(current));
             }
 
             var files = Directory.GetFiles(Path.Combine(DataPath, "Logs"));

@@ -84,8 +84,8 @@ namespace Game.Tests
 
                 var retriever = host.Resolve<IResolutionRetriever>();
                 string Sizes(Resolution[] list) => string.Join(" ", list.Select(r => $"{r.width}x{r.height}"));
-                Assert.Equal("1920x1080 1600x900 1366x768 1280x720 1280x720", Sizes(retriever.FullscreenResolutions()));
-                Assert.Equal("1600x900 1280x720 1280x720 3840x2160", Sizes(retriever.WindowedResolutions()));
+                Assert.Equal("1920x1080 1600x900 1366x768 1280x720", Sizes(retriever.FullscreenResolutions()));
+                Assert.Equal("1600x900 1280x720 3840x2160", Sizes(retriever.WindowedResolutions()));
                 var best = ResolutionRetriever.CalculateBestWindowResolution(
                     new Resolution { width = 1920, height = 1080 }, new Resolution { width = 370, height = 208 });
                 Assert.Equal((1480, 832), (best.width, best.height));

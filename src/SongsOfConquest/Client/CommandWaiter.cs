@@ -61,8 +61,8 @@ namespace SongsOfConquest.Client
             }
             asyncToWaitFor.Wait(() =>
             {
-                _waitObjects.Remove(waiter);
-                if (_waitObjects.Count == 0)
+                // A waiter that already timed out was removed, and the empty set reported, then.
+                if (_waitObjects.Remove(waiter) && _waitObjects.Count == 0)
                 {
                     OnWaitQueueEmpty.SafeInvoke();
                 }

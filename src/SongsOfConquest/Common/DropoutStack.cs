@@ -56,7 +56,7 @@ namespace SongsOfConquest.Common
         
         public T GetItem(int index)
         {
-            if(index > Count())
+            if(index >= Count())
                 throw new InvalidOperationException("Index out of bounds");
             
             // Index 0 is the most recent item. For example, with capacity 4 and _top 1, index 1

@@ -219,7 +219,7 @@ namespace SongsOfConquest.Utilities
             if (_isFading)
             {
                 // Calculate the new duration, factoring in the percentage already complete.
-                float percentageCompleted = (_fadeDuration - _fadeTimer) / _fadeDuration;
+                float percentageCompleted = _fadeTimer / _fadeDuration;
                 _fadeDuration = duration * percentageCompleted;
             }
             else

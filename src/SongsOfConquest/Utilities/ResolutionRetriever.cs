@@ -24,10 +24,13 @@ namespace SongsOfConquest.Utilities
                 };
             }
 
-            // The current window size is appended after de-duplication, so it may appear twice if
-            // it is also in the display list.
+            // The current window size is appended after de-duplication, unless the display list
+            // already holds it.
             List<Resolution> supportedResolutions = GetSupportedResolutions(unityResolutions);
-            supportedResolutions.Add(new Resolution {width = Screen.width, height = Screen.height});
+            if (!supportedResolutions.Exists(r => r.width == Screen.width && r.height == Screen.height))
+            {
+                supportedResolutions.Add(new Resolution {width = Screen.width, height = Screen.height});
+            }
             return supportedResolutions.ToArray();
         }
 
@@ -157,10 +160,10 @@ namespace SongsOfConquest.Utilities
             // resolution that displays at the size of our screen (1920x1080)
             // we want to display all the resolutions up to and including 4x (5 iterations)
 
-            if (Mathf.Approximately(0, -Mathf.Floor(divisor)))
+            if (Mathf.Approximately(0, divisor - Mathf.Floor(divisor)))
             {
-                // Only runs when the floor of the divisor is zero, i.e. the screen is shorter than
-                // the native height; the result is then raised back to 1 below.
+                // A screen that is a whole multiple of the native height drops its own size, as
+                // a window of it would not fit; the result is raised back to 1 below.
                 divisor--;
             }
             // At least one scaled entry is always added.

@@ -191,7 +191,7 @@ namespace SongsOfConquest.Common.Map {
             {
                 if (interfaceType.IsGenericType && interfaceType.GetGenericTypeDefinition() == typeof(IList<>))
                 {
-                    Type[] genericArguments = arrayType.GetGenericArguments();
+                    Type[] genericArguments = interfaceType.GetGenericArguments();
                     if (genericArguments.Length == 0)
                         return null;
 

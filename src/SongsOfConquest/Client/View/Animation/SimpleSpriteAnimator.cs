@@ -294,15 +294,15 @@ namespace SongsOfConquest.Client.View.Animation
 
         private string GetNamesInHierarchy()
         {
-            var t = name;
-            var trans = transform.parent;
-            while (trans != null)
+            var names = name;
+            var parent = transform.parent;
+            while (parent != null)
             {
-                t += "->" + trans.name;
-                trans = trans.transform.parent;
+                names += "->" + parent.name;
+                parent = parent.parent;
             }
 
-            return t;
+            return names;
         }
 
         public string CurrentClipName => _currentClip?.Name;

@@ -6,9 +6,9 @@ namespace SongsOfConquest.Client.View.Animation
 {
     public class SpriteAnimator : SpriteAnimatorBase<SpriteRenderer>
     {
-        protected override ISpriteLayer CreateLayer(SpriteRenderer r, SpriteAnimation.LayerDefinition definition)
+        protected override ISpriteLayer CreateLayer(SpriteRenderer spriteRenderer, SpriteAnimation.LayerDefinition definition)
         {
-            var layer = new SpriteRendererLayer(r);
+            var layer = new SpriteRendererLayer(spriteRenderer);
             // Recolorable layers get a TeamColorNode only if they lack one, so re-creating a layer
             // does not add duplicates.
             if (definition.Recolorable && layer.GetTransform().GetComponent<TeamColorNode>() == null)

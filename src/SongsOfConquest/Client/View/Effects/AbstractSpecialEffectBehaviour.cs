@@ -202,11 +202,11 @@ namespace SongsOfConquest.Client.View.Effects
             }
             else if (target.WorldTransform != null)
             {
-                var childWithName = target.WorldTransform.MonoTransform.FindChildWithTag("EffectNode");
+                var childWithTag = target.WorldTransform.MonoTransform.FindChildWithTag("EffectNode");
 
-                if (childWithName != null)
+                if (childWithTag != null)
                 {
-                    effectNode = childWithName;
+                    effectNode = childWithTag;
                 }
             }
 

@@ -11,8 +11,8 @@ namespace SongsOfConquest.Client.View.Effects
     {
         private void OnEnable()
         {
-            bool toggle = PlayerPrefs.GetInt("enableBlood", 1) == 1;
-            gameObject.SetActive(toggle);
+            bool bloodEnabled = PlayerPrefs.GetInt("enableBlood", 1) == 1;
+            gameObject.SetActive(bloodEnabled);
         }
     }
 }

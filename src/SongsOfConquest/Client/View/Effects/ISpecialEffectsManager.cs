@@ -21,7 +21,7 @@ namespace SongsOfConquest.Client.View.Effects
 
         Async Apply(
             ushort specialEffectId, 
-            ISpecialEffectTarget targets,
+            ISpecialEffectTarget target,
             bool isLookingRight);
 
         Async Apply(

@@ -5,6 +5,6 @@ namespace SongsOfConquest.Client.View.Effects
     /// </summary>
     public interface ISpecialEffectsManifest
     {
-        ISpecialEffectBlueprint GetEffectBlueprint(ushort Id);
+        ISpecialEffectBlueprint GetEffectBlueprint(ushort id);
     }
 }

@@ -28,12 +28,12 @@ namespace SongsOfConquest.Client.View.Effects {
                 return;
             }
 
-            var target = targets[0];
+            var attackerTarget = targets[0];
             _damageTarget = targets[1];
             
-            InitFeedbacks(target, _attackerFeedbacks);
+            InitFeedbacks(attackerTarget, _attackerFeedbacks);
             
-            SetParentAndPosition(target, _attackerNode, _attackerFeedbacks.transform);
+            SetParentAndPosition(attackerTarget, _attackerNode, _attackerFeedbacks.transform);
             
             Flip(isFlipped, _flippables);
             
@@ -67,8 +67,8 @@ namespace SongsOfConquest.Client.View.Effects {
             if (_customImpactPrefab != null) {
                 // The impact spawns unrotated at the projectile's arrival position and is
                 // destroyed after 1.5 s, whether or not its effect has finished.
-                var prefab = Instantiate(_customImpactPrefab, _projectile.transform.position, Quaternion.identity);
-                Destroy(prefab, 1.5f);
+                var impact = Instantiate(_customImpactPrefab, _projectile.transform.position, Quaternion.identity);
+                Destroy(impact, 1.5f);
             }
             // OnDamage receives the second target, not the attacker.
             OnDamage?.Invoke(_damageTarget);

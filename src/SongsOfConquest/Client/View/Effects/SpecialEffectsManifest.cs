@@ -11,12 +11,12 @@ namespace SongsOfConquest.Client.View.Effects
 		/// Unknown ids log an error and return the entry at index 1, so the manifest must hold at
 		/// least two entries.
 		/// </summary>
-		public new ISpecialEffectBlueprint GetEffectBlueprint(ushort Id)
+		public new ISpecialEffectBlueprint GetEffectBlueprint(ushort id)
 		{
-			var blueprint =  _objects.FirstOrDefault(x => x.Id == Id);
+			var blueprint =  _objects.FirstOrDefault(x => x.Id == id);
 			if (blueprint == null)
 			{
-				Debug.LogError("Effect manifest doesn't contain id " + Id + " will replace with ID 1");
+				Debug.LogError("Effect manifest doesn't contain id " + id + " will replace with ID 1");
 				return _objects.ElementAt(1);
 			}
 			return blueprint;

@@ -20,11 +20,9 @@ namespace SongsOfConquest.Client.View.Misc
 
         public static Rect GetPixelRectFromTransform(this RectTransform transform, Canvas canvas)
         {
-            var roundedRectTransform = transform;
-
-            if (roundedRectTransform != null && canvas != null)
+            if (transform != null && canvas != null)
             {
-                var rect = roundedRectTransform.rect;
+                var rect = transform.rect;
 
                 // The world position is divided by the render scale to turn it into pixel
                 // coordinates at the current render scale.

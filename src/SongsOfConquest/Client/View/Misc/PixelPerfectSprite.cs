@@ -45,11 +45,11 @@ namespace SongsOfConquest.Client.View.Misc
 
             _actualPosition = transform.position;
 
-            // This is really pixels per world unit. For example, 1080 pixels high with
+            // Pixels per world unit. For example, 1080 pixels high with
             // orthographic size 5 gives 108.
-            var unitsPerPixel = cam.pixelHeight / (2f * cam.orthographicSize);
+            var pixelsPerUnit = cam.pixelHeight / (2f * cam.orthographicSize);
 
-            var invUnitsPerPixel = 1 / unitsPerPixel;
+            var unitsPerPixel = 1 / pixelsPerUnit;
 
             var cameraPosition = new Vector2(cam.transform.position.x, cam.transform.position.y);
 
@@ -80,7 +80,7 @@ namespace SongsOfConquest.Client.View.Misc
             {
                 // Only the fraction of the pivot counts. For example, a pivot of 16.5 gives 0.5.
                 var pivot = _sprite.pivot - new Vector2(Mathf.Floor(_sprite.pivot.x), Mathf.Floor(_sprite.pivot.y));
-                var ratio = unitsPerPixel / _sprite.pixelsPerUnit;
+                var ratio = pixelsPerUnit / _sprite.pixelsPerUnit;
                 spriteCorrection = pivot * ratio;
 
                 spriteCorrectionInPixels = spriteCorrection -
@@ -94,12 +94,12 @@ namespace SongsOfConquest.Client.View.Misc
 
             // The value is rounded in pixel space after removing the offsets, the offsets are
             // added back, and the result is scaled to world units.
-            newDelta.x = ((Mathf.Round((newDelta.x / invUnitsPerPixel) - mod.x - spriteCorrectionInPixels.x) + mod.x +
+            newDelta.x = ((Mathf.Round((newDelta.x / unitsPerPixel) - mod.x - spriteCorrectionInPixels.x) + mod.x +
                               spriteCorrectionInPixels.x + spriteModX) *
-                          invUnitsPerPixel);
-            newDelta.y = ((Mathf.Round((newDelta.y / invUnitsPerPixel) - mod.y - spriteCorrectionInPixels.y) + mod.y +
+                          unitsPerPixel);
+            newDelta.y = ((Mathf.Round((newDelta.y / unitsPerPixel) - mod.y - spriteCorrectionInPixels.y) + mod.y +
                               spriteCorrectionInPixels.y + spriteModY) *
-                          invUnitsPerPixel);
+                          unitsPerPixel);
 
             transformPosition = newDelta + cameraPosition;
 

@@ -32,7 +32,7 @@ public class Projectile : MonoBehaviour
 
     #region METHODS
 
-    public void StartProjecile(Vector3 destination)
+    public void StartProjectile(Vector3 destination)
     {
         // The arc is measured from the position captured at launch.
         _startPos = this.transform.position;

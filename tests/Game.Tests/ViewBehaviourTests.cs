@@ -187,7 +187,7 @@ namespace Game.Tests
 
                 host.RunFrames(1);
                 leader.transform.position = new Vector3(4f, 0f, 0f);
-                projectile.StartProjecile(new Vector3(3f, 0f, 0f));
+                projectile.StartProjectile(new Vector3(3f, 0f, 0f));
                 host.RunFrames(15);
                 Assert.True(projectile.transform.position.y > 0.5f);
                 host.RunFrames(14);
@@ -338,7 +338,7 @@ namespace Game.Tests
                 world.SetActive(true);
                 host.RunFrames(1);
                 leader.transform.position = new Vector3(4f, 0f, 0f);
-                level.StartProjecile(new Vector3(2f, 0f, 0f));
+                level.StartProjectile(new Vector3(2f, 0f, 0f));
                 host.RunFrames(10);
 
                 Assert.Equal(Quaternion.identity, spinner.transform.rotation);

@@ -51,7 +51,7 @@ namespace SongsOfConquest.Client.View.Effects {
             // The projectile launches from where SetParentAndPosition placed the attacker
             // feedbacks.
             _projectile.transform.position = _attackerFeedbacks.transform.position;
-            _projectile.StartProjecile(destination);
+            _projectile.StartProjectile(destination);
             // Removed again in Hide.
             _projectile.OnReachedDestination += HandleReachedDestination;
 

@@ -98,8 +98,8 @@ namespace SongsOfConquest.Client.View.Effects
             _projectile1.OnReachedDestination += HandleProjectile1ReachedDestination;
             _projectile2.OnReachedDestination += HandleProjectile2ReachedDestination;
 
-            _projectile1.StartProjecile(_target1DestinationPosition);
-            _projectile2.StartProjecile(_target2DestinationPosition);
+            _projectile1.StartProjectile(_target1DestinationPosition);
+            _projectile2.StartProjectile(_target2DestinationPosition);
 
             // Troops move right after launch while still at scale zero, so the move is hidden
             // until they grow back on arrival.

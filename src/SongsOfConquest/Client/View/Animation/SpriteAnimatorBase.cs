@@ -396,7 +396,7 @@ namespace SongsOfConquest.Client.View.Animation
 					}
                 }
 
-				if (this.transform != null)
+				if (transform != null)
 				{
 					return transform;
 				}

@@ -146,7 +146,7 @@ namespace SongsOfConquest.Client.View.Effects
             }
         }
         
-                private void SetDefaultParentAndPosition(ISpecialEffectTarget target, Transform transformToPosition)
+        private void SetDefaultParentAndPosition(ISpecialEffectTarget target, Transform transformToPosition)
         {
             if (target.WorldTransform != null)
             {

@@ -37,7 +37,7 @@ namespace SongsOfConquest.Client.View.Effects {
 
         private void OnDestroy() {
             if (_spriteAnimatorTarget != null) {
-                _spriteAnimatorTarget.OnComplete -= HandleComplete;;
+                _spriteAnimatorTarget.OnComplete -= HandleComplete;
             }
         }
 

@@ -12,7 +12,7 @@ namespace SongsOfConquest.Client.View.Effects
 	[RequireComponent(typeof(MMFeedbacks))]
 	public class RangedSpecialEffectBehaviour : AbstractSpecialEffectBehaviour
 	{
-		[SerializeField] AbstractSpecialEffectBehaviour.CharacterEffectNode _characterEffectNode = AbstractSpecialEffectBehaviour.CharacterEffectNode.None;
+		[SerializeField] CharacterEffectNode _characterEffectNode = CharacterEffectNode.None;
 		[SerializeField] MMFeedbacks _mmFeedbacks;
 		[SerializeField] bool _parentUnderNode;
 	
@@ -56,19 +56,19 @@ namespace SongsOfConquest.Client.View.Effects
 			else
 			{
 				transform.position = target.WorldPosition;
-				_mmFeedbacks.Initialization(this.gameObject);
+				_mmFeedbacks.Initialization(gameObject);
 			}
 		}
 	
 		private void SetParentAndPosition(ISpecialEffectTarget target)
 		{
-			if (_characterEffectNode == AbstractSpecialEffectBehaviour.CharacterEffectNode.None)
+			if (_characterEffectNode == CharacterEffectNode.None)
 			{
 				SetDefaultParentAndPosition(target);
 			}
 			else
 			{
-				Transform effectTransform = AbstractSpecialEffectBehaviour.GetNodeTransform(target, _characterEffectNode);
+				Transform effectTransform = GetNodeTransform(target, _characterEffectNode);
 				if (effectTransform != null)
 				{
 					ParentOrPosition(effectTransform);
@@ -80,7 +80,7 @@ namespace SongsOfConquest.Client.View.Effects
 			}
 			foreach (var characterEffectNodePositioner in _characterEffectNodePositioners)
 			{
-				Transform characterNodeTransform = AbstractSpecialEffectBehaviour.GetNodeTransform(target, characterEffectNodePositioner.CharacterEffectNode);
+				Transform characterNodeTransform = GetNodeTransform(target, characterEffectNodePositioner.CharacterEffectNode);
 				// Every positioner's node must exist on the target, since a null node transform
 				// throws here.
 				characterEffectNodePositioner.transform.position = characterNodeTransform.position;

@@ -33,7 +33,7 @@ namespace SongsOfConquest.Client.View.Effects
             // If the object is inactive, coroutines cannot run, so completion is reported and the
             // object destroyed at once. Without this, the caller's completion handler would never
             // finish.
-            if (!this.gameObject.activeSelf || !this.gameObject.activeInHierarchy || !this.isActiveAndEnabled)
+            if (!gameObject.activeSelf || !gameObject.activeInHierarchy || !isActiveAndEnabled)
             {
                 OnComplete.SafeInvoke(this);
                 Destroy(gameObject);
@@ -67,7 +67,7 @@ namespace SongsOfConquest.Client.View.Effects
             else
             {
                 transform.position = target.WorldPosition;
-                _mmFeedbacks.Initialization(this.gameObject);
+                _mmFeedbacks.Initialization(gameObject);
             }
         }
 

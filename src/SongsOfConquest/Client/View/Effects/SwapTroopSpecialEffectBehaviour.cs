@@ -131,7 +131,7 @@ namespace SongsOfConquest.Client.View.Effects
             }
             else
             {
-                feedbacks.Initialization(this.gameObject);
+                feedbacks.Initialization(gameObject);
             }
             // Feedbacks are placed at the target's current position, which is its spot before the
             // swap.

@@ -1,6 +1,7 @@
 namespace SongsOfConquest.Client.MapEntities
 {
     using System;
+    using SongsOfConquest.Common;
     using UnityEngine;
 
     [RequireComponent(typeof(SpriteRenderer))]
@@ -34,7 +35,7 @@ namespace SongsOfConquest.Client.MapEntities
             // use the full value for neutral
             if (color < 0 && _retainNeutralColor)
             {
-                color = 15;
+                color = Constants.Teams.NeutralTeamColor;
             }
             
             // negative = render nothing

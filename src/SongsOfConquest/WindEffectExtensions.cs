@@ -7,7 +7,7 @@ namespace SongsOfConquest
         public static float GetFrameRate(this WindEffect effect, float framerate)
         {
             // Other effects add the wind scaled by the enum's integer value. Example: a frame rate
-            // of 12, wind 0.5 and an effect of 2 give 13.
+            // of 12, wind 0.5 and Light (3) give 13.5.
             if (effect == WindEffect.None) return framerate;
             return framerate + (Atmosphere.wind * (int)effect);
         }

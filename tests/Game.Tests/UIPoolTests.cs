@@ -81,17 +81,17 @@ namespace Game.Tests
                 texts.Despawn(a);
                 Assert.Equal(new[] { a, b }, texts.AllItems);
                 Assert.Equal(new[] { b }, texts.ActiveItems);
-                Assert.Equal(new[] { a }, texts.InActivectiveItems);
+                Assert.Equal(new[] { a }, texts.InactiveItems);
                 Assert.Equal((false, true), (a.Active, b.Active));
                 // Returning an item twice is refused.
                 Assert.Throws<ZenjectException>(() => texts.Despawn(a));
                 Assert.Same(a, texts.Spawn());
-                Assert.Equal((2, 0), (texts.AllItems.Count, texts.InActivectiveItems.Count));
+                Assert.Equal((2, 0), (texts.AllItems.Count, texts.InactiveItems.Count));
 
                 var transforms = host.Resolve<IUITransformPool>();
                 transforms.Despawn(transforms.Spawn());
                 transforms.Spawn();
-                Assert.Equal((1, 1, 0), (transforms.AllItems.Count, transforms.ActiveItems.Count, transforms.InActivectiveItems.Count));
+                Assert.Equal((1, 1, 0), (transforms.AllItems.Count, transforms.ActiveItems.Count, transforms.InactiveItems.Count));
 
                 var pool = host.Resolve<IUIPool<IUITransform>>();
                 var items = new[] { pool.Spawn(), pool.Spawn(), pool.Spawn() };

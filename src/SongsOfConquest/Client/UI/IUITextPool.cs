@@ -10,6 +10,6 @@ namespace SongsOfConquest.Client.UI
     {
         IList<IUIText> AllItems { get; }
         IList<IUIText> ActiveItems { get; }
-        IList<IUIText> InActivectiveItems { get; }
+        IList<IUIText> InactiveItems { get; }
     }
 }

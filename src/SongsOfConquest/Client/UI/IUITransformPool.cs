@@ -14,6 +14,6 @@ namespace SongsOfConquest.Client.UI
     {
         IList<IUITransform> AllItems { get; }
         IList<IUITransform> ActiveItems { get; }
-        IList<IUITransform> InActivectiveItems { get; }
+        IList<IUITransform> InactiveItems { get; }
     }
 }

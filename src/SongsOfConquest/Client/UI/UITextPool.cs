@@ -5,13 +5,13 @@ namespace SongsOfConquest.Client.UI
 {
     /// <summary>
     /// Zenject pool that mirrors its own state into three lists so callers can enumerate items;
-    /// every created item sits in AllItems and in exactly one of ActiveItems or InActivectiveItems.
+    /// every created item sits in AllItems and in exactly one of ActiveItems or InactiveItems.
     /// </summary>
     public class UITextPool : MemoryPool<IUIText>, IUITextPool
     {
         public IList<IUIText> AllItems { get { return _allItems; } }
         public IList<IUIText> ActiveItems { get { return _activeItems; } }
-        public IList<IUIText> InActivectiveItems { get { return _inactiveItems; } }
+        public IList<IUIText> InactiveItems { get { return _inactiveItems; } }
 
         private List<IUIText> _allItems = new List<IUIText>();
         private List<IUIText> _activeItems = new List<IUIText>();

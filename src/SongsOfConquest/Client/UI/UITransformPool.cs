@@ -4,7 +4,7 @@ using System.Collections.Generic;
 namespace SongsOfConquest.Client.UI
 {
 	/// <summary>
-	/// Each item is in AllItems and in exactly one of ActiveItems or InActivectiveItems, following
+	/// Each item is in AllItems and in exactly one of ActiveItems or InactiveItems, following
 	/// the pool callbacks.
 	/// </summary>
 	public class UITransformPool : MemoryPool<IUITransform>, IUITransformPool
@@ -15,7 +15,7 @@ namespace SongsOfConquest.Client.UI
 
 		public IList<IUITransform> AllItems            => _allItems;
 		public IList<IUITransform> ActiveItems         => _activeItems;
-		public IList<IUITransform> InActivectiveItems  => _inactiveItems;
+		public IList<IUITransform> InactiveItems       => _inactiveItems;
 
 		protected override void OnCreated( IUITransform item )
 		{

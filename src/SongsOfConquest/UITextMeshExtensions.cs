@@ -205,70 +205,70 @@ namespace SongsOfConquest
         /// <summary>
         /// Returns a new string; the caller must use the result since strings are immutable.
         /// </summary>
-        public static string AppendGoldSprite(this string tm)
+        public static string AppendGoldSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconGold");
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconGold");
+            return text;
         }
         
-        public static string AppendGlimmerweaveSprite(this string tm)
+        public static string AppendGlimmerweaveSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconGlimmer");
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconGlimmer");
+            return text;
         }
 
-        public static string AppendAncientAmberSprite(this string tm)
+        public static string AppendAncientAmberSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconAmber"); 
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconAmber"); 
+            return text;
         }
 
-        public static string AppendCelestialOreSprite(this string tm)
+        public static string AppendCelestialOreSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconCelestialOre");
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconCelestialOre");
+            return text;
         }
 
-        public static string AppendWoodSprite(this string tm)
+        public static string AppendWoodSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconWood");
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconWood");
+            return text;
         }
 
-        public static string AppendStoneSprite(this string tm)
+        public static string AppendStoneSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-ResourceIconStone");
-            return tm;
+            text += GetSprite("Icons-Font-ResourceIconStone");
+            return text;
         }
 
-        public static string AppendExperienceSprite(this string tm)
+        public static string AppendExperienceSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-StatsLevel");
-            return tm;
+            text += GetSprite("Icons-Font-StatsLevel");
+            return text;
         }
 
-        public static string AppendOffenseSprite(this string tm)
+        public static string AppendOffenseSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-StatsOffence");
-            return tm;
+            text += GetSprite("Icons-Font-StatsOffence");
+            return text;
         }
 
-        public static string AppendDefenseSprite(this string tm)
+        public static string AppendDefenseSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-StatsDefense");
-            return tm;
+            text += GetSprite("Icons-Font-StatsDefense");
+            return text;
         }
         
-        public static string AppendMovementSprite(this string tm)
+        public static string AppendMovementSprite(this string text)
         {
-            tm += GetSprite("Icons-Font-StatsMovement");
-            return tm;
+            text += GetSprite("Icons-Font-StatsMovement");
+            return text;
         }
 
-        public static string AppendTroopIcon(this string tm)
+        public static string AppendTroopIcon(this string text)
         {
-            tm += GetSprite("Icons-Font-TroopIcon");
-            return tm;
+            text += GetSprite("Icons-Font-TroopIcon");
+            return text;
         }
 
         // A method to always get the proper format for displaying icons, since the individual icons don't have any extra data that can do so. :(

@@ -268,7 +268,7 @@ namespace SongsOfConquest.Client.UI
 
             // Content moves opposite to the overlap: an item 30 units past the viewport's right
             // edge shifts content.x by -30.
-            var newos = _content.anchoredPosition;
+            var newPosition = _content.anchoredPosition;
 
             if (_scrollHorizontal)
             {
@@ -276,12 +276,12 @@ namespace SongsOfConquest.Client.UI
                 {
                     // If the padded item is wider than the viewport, the max check below runs last
                     // and wins, so the item's far edge is aligned.
-                    newos.x -= padding.xMin - localViewport.xMin;
+                    newPosition.x -= padding.xMin - localViewport.xMin;
                 }
 
                 if (padding.xMax > localViewport.xMax)
                 {
-                    newos.x -= padding.xMax - localViewport.xMax;
+                    newPosition.x -= padding.xMax - localViewport.xMax;
                 }
             }
 
@@ -289,12 +289,12 @@ namespace SongsOfConquest.Client.UI
             {
                 if (padding.yMin < localViewport.yMin)
                 {
-                    newos.y -= padding.yMin - localViewport.yMin;
+                    newPosition.y -= padding.yMin - localViewport.yMin;
                 }
 
                 if (padding.yMax > localViewport.yMax)
                 {
-                    newos.y -= padding.yMax - localViewport.yMax;
+                    newPosition.y -= padding.yMax - localViewport.yMax;
                 }
             }
 
@@ -302,11 +302,11 @@ namespace SongsOfConquest.Client.UI
             {
                 // Killing the running tween stops an earlier scroll from fighting the new target.
                 _content.DOKill();
-                _content.DOAnchorPos(newos, _duration).SetEase(_ease);
+                _content.DOAnchorPos(newPosition, _duration).SetEase(_ease);
             }
             else
             {
-                _content.anchoredPosition = newos;
+                _content.anchoredPosition = newPosition;
             }
         }
     }

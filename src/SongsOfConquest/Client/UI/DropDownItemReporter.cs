@@ -43,8 +43,8 @@ namespace SongsOfConquest.Client.UI
         {
             // Sibling index minus one skips the list's inactive template child, making the first
             // real item index 0.
-            if (TryGetDropDown(out var databaseDropdown))
-                databaseDropdown.HandleDropdownItemAdded(transform.GetSiblingIndex() - 1, _transform);
+            if (TryGetDropDown(out var dropdown))
+                dropdown.HandleDropdownItemAdded(transform.GetSiblingIndex() - 1, _transform);
         }
     }
 }

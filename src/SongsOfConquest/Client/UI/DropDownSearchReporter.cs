@@ -35,8 +35,8 @@ namespace SongsOfConquest.Client.UI
 
         void TryReport()
         {
-            if (TryGetDropDown(out var databaseDropdown))
-                databaseDropdown.HandleSearchInputFieldAdded(_inputField);
+            if (TryGetDropDown(out var dropdown))
+                dropdown.HandleSearchInputFieldAdded(_inputField);
         }
     }
 }

@@ -166,11 +166,11 @@ namespace SongsOfConquest.Client.UI
         /// </summary>
         public UnityEngine.Color GetFontColor(FontColor color, FontType font)
         {
-            IFontDefinition font_def = GetFont(font);
+            IFontDefinition fontDefinition = GetFont(font);
 
             // A font definition whose own DefaultColor is also zero still ends at the switch
             // fallback in GetColor, which is white.
-            color = (int)color == 0 ? font_def.DefaultColor : color;
+            color = (int)color == 0 ? fontDefinition.DefaultColor : color;
 
             return GetColor(color);
         }

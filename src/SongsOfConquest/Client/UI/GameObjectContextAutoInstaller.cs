@@ -12,9 +12,9 @@ namespace SongsOfConquest.Client.UI
         /// </summary>
         void Awake()
         {
-            var gooc = GetComponent<GameObjectContext>();
-            gooc.Installers = GetComponentsInChildren<MonoInstaller>();
-            gooc.Run();
+            var context = GetComponent<GameObjectContext>();
+            context.Installers = GetComponentsInChildren<MonoInstaller>();
+            context.Run();
         }
     }
 }

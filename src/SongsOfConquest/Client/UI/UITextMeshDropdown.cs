@@ -59,14 +59,14 @@ namespace SongsOfConquest.Client.UI
             proxy.OnSelect += HandleOnDropdownSelect;
 
             // hack to make dropdown controller navigation work
-            var shouldClose = _gamepadSelectable != null ? _gamepadSelectable : _dropdown;
+            var submitSelectable = _gamepadSelectable != null ? _gamepadSelectable : _dropdown;
 
-            var proxy2 = shouldClose.GetComponent<UISelectionProxy>();
+            var submitProxy = submitSelectable.GetComponent<UISelectionProxy>();
 
-            if (!proxy2)
-                proxy2 = shouldClose.gameObject.AddComponent<UISelectionProxy>();
+            if (!submitProxy)
+                submitProxy = submitSelectable.gameObject.AddComponent<UISelectionProxy>();
 
-            proxy2.OnSubmit += HandleOnSubmit;
+            submitProxy.OnSubmit += HandleOnSubmit;
 
             return _dropdown;
         }
@@ -124,24 +124,24 @@ namespace SongsOfConquest.Client.UI
                 .ToArray();
         }
 
-        public void HandleDropdownItemAdded(int siblingIndex, IUITransform t)
+        public void HandleDropdownItemAdded(int siblingIndex, IUITransform itemTransform)
         {
             // Rejects the template (index -1) and items whose index has no tooltip.
             if (siblingIndex < 0) return;
             if (_tooltipMap == null) return;
             if (siblingIndex >= _tooltipMap.Length) return;
 
-            t.SetDetails(_tooltipMap[siblingIndex]);
+            itemTransform.SetDetails(_tooltipMap[siblingIndex]);
 
             var text = _dropdown.options[siblingIndex].text;
-            var recttransform = t.MonoTransform.parent.GetComponent<RectTransform>();
+            var rectTransform = itemTransform.MonoTransform.parent.GetComponent<RectTransform>();
 
             // Items are recreated each time the list opens, so an existing entry is updated to
             // point at the new transform.
             if (_itemMap.ContainsKey(siblingIndex))
             {
                 _itemMap[siblingIndex].Text = text;
-                _itemMap[siblingIndex].Transform = recttransform;
+                _itemMap[siblingIndex].Transform = rectTransform;
                 _itemMap[siblingIndex].ShouldBeVisible = true;
                 return;
             }
@@ -150,7 +150,7 @@ namespace SongsOfConquest.Client.UI
                 value: new ItemMap()
                 {
                     Text = text,
-                    Transform = recttransform,
+                    Transform = rectTransform,
                     ShouldBeVisible = true
                 });
         }
@@ -185,17 +185,17 @@ namespace SongsOfConquest.Client.UI
             
             // Visible items are stacked from the last entry upward, each one item-height apart,
             // e.g. height 40 places them at 20, 60, 100.
-            foreach (var kvr in _itemMap.Reverse())
+            foreach (var pair in _itemMap.Reverse())
             {
-                var v = kvr.Value;
+                var item = pair.Value;
 
                 // Match is a case-insensitive substring; empty text shows every item.
-                v.ShouldBeVisible = string.IsNullOrEmpty(lowerText) || v.Text.ToLower().Contains(lowerText);
-                v.Transform.gameObject.SetActive(v.ShouldBeVisible);
+                item.ShouldBeVisible = string.IsNullOrEmpty(lowerText) || item.Text.ToLower().Contains(lowerText);
+                item.Transform.gameObject.SetActive(item.ShouldBeVisible);
                 
-                if (!v.ShouldBeVisible) continue;
+                if (!item.ShouldBeVisible) continue;
                 
-                v.Transform.anchoredPosition = new Vector2(0, itemHeight / 2 + (actualIndex * itemHeight));
+                item.Transform.anchoredPosition = new Vector2(0, itemHeight / 2 + (actualIndex * itemHeight));
                 actualIndex++;
             }
 

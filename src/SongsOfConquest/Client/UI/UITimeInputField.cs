@@ -103,7 +103,7 @@ namespace SongsOfConquest.Client.UI
             InputManagerStaticAccessUnsafe.TryUnregisterControlChangeHandler(this);
         }
 
-        private void HandleInputChanged(IUITextMeshInputField obj)
+        private void HandleInputChanged(IUITextMeshInputField inputField)
         {
             OnInputFieldChanged.SafeInvoke(this);
         }

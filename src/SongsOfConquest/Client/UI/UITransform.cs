@@ -303,8 +303,7 @@ namespace SongsOfConquest.Client.UI
 
 			var inputManager = InputManagement.InputManagerStaticAccessUnsafe.Current;
 			bool inputActive = inputManager?.Screen.Primary.IsActive ?? false;
-			// Despite its name, this is the secondary (right) button being held.
-			bool notInputActive = inputManager?.Screen.Secondary.IsActive ?? false;
+			bool secondaryInputActive = inputManager?.Screen.Secondary.IsActive ?? false;
 			bool gotInactive = inputManager?.Screen.Primary.BecameInactiveThisFrame ?? false;
 			bool gotActive = inputManager?.Screen.Primary.BecameActiveThisFrame ?? false;
 			bool gotActiveAlt = inputManager?.Screen.Secondary.BecameActiveThisFrame ?? false;
@@ -321,7 +320,7 @@ namespace SongsOfConquest.Client.UI
 
 			// When there is no input manager every flag is false, so this returns before the input
 			// manager is used below.
-			if (!inputActive && !gotInactive && !gotActive && !notInputActive)
+			if (!inputActive && !gotInactive && !gotActive && !secondaryInputActive)
 				return;
 			var gotMouseInside = GetLocalMousePoint(inputManager.Screen.Primary.Position, out Vector2 localPoint, out Vector2 relativePoint);
 
@@ -353,7 +352,7 @@ namespace SongsOfConquest.Client.UI
 			{
 				// The non-short-circuit | evaluates both sides, and the result is the same as with
 				// ||.
-				if (inputActive | notInputActive)
+				if (inputActive | secondaryInputActive)
 				{
 					if (!_isDraggingInside)
 					{
@@ -379,7 +378,7 @@ namespace SongsOfConquest.Client.UI
 							{
 								OnDraggedOutside?.Invoke();
 							}
-							if (notInputActive)
+							if (secondaryInputActive)
 							{
 								OnRightDraggedOutside?.Invoke();
 							}

@@ -81,11 +81,11 @@ namespace SongsOfConquest.Client.UI
 		public void DestroyAllChildren(bool onlyDestroyActive = false) {
 			if (this != null && transform != null)
 			{
-				foreach (Transform go in transform)
+				foreach (Transform child in transform)
 				{
-					if (!onlyDestroyActive || go.gameObject.activeSelf)
+					if (!onlyDestroyActive || child.gameObject.activeSelf)
 					{
-						GameObject.Destroy(go.gameObject);
+						GameObject.Destroy(child.gameObject);
 
 					}
 				}

@@ -158,13 +158,13 @@ namespace SongsOfConquest.Common.Details
         {
             // Returns null when no input manager exists yet, as it may not during startup or
             // teardown.
-            var im = InputManagement.InputManagerStaticAccessUnsafe.Current;
-            if (im == null)
+            var inputManager = InputManagement.InputManagerStaticAccessUnsafe.Current;
+            if (inputManager == null)
             {
                 return null;
             }
             
-            return GetTagForInputMode(im.CurrentInputMode);
+            return GetTagForInputMode(inputManager.CurrentInputMode);
         }
 
         public string GetTagForInputMode(InputManagement.InputMode inputMode)
@@ -203,9 +203,9 @@ namespace SongsOfConquest.Common.Details
 
         public override bool Equals(object obj)
         {
-            if (obj is InputType lhs)
+            if (obj is InputType other)
             {
-                return Equals(lhs);
+                return Equals(other);
             }
 
             return false;

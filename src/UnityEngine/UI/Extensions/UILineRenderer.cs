@@ -155,12 +155,12 @@ namespace UnityEngine.UI.Extensions
             _verticesBuffer[3] = end - offset;
 
             for (int i = 0; i < _verticesBuffer.Length; i++) {
-                UIVertex b = UIVertex.simpleVert;
+                UIVertex vertex = UIVertex.simpleVert;
                 // Every vertex takes the Graphic's colour, so the whole line is tinted uniformly.
-                b.color = color;
-                b.position = _verticesBuffer[i];
-                b.uv0 = defaultUvs[i];
-                _vboBuffer[i] = b;
+                vertex.color = color;
+                vertex.position = _verticesBuffer[i];
+                vertex.uv0 = defaultUvs[i];
+                _vboBuffer[i] = vertex;
             }
 
             return _vboBuffer;

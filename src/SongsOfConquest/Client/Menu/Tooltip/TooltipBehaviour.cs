@@ -33,8 +33,8 @@ namespace SongsOfConquest.Client.Menu.Tooltip
             get
             {
                 // Non-RectTransform objects, or a missing canvas, yield no bounds.
-                if (transform is RectTransform transform1 && _canvas != null)
-                    return transform1.GetPixelRectFromTransform(_canvas);
+                if (transform is RectTransform rectTransform && _canvas != null)
+                    return rectTransform.GetPixelRectFromTransform(_canvas);
 
                 return null;
             }

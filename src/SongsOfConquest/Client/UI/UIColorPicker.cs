@@ -92,7 +92,7 @@ namespace SongsOfConquest.Client.UI
 
             // Setting hue runs Refresh, which writes the slider value back; the slider does not
             // re-notify for an unchanged value, so this does not loop.
-            _hueSlider.onValueChanged.AddListener (x => { hue = (float)x; });
+            _hueSlider.onValueChanged.AddListener (x => { hue = x; });
             _saturationValueHandler.onChanged += HandleSaturationValueChanged;
 
             _saturationValueHandler.SetColor(_hue, _saturation, _value);
@@ -147,7 +147,7 @@ namespace SongsOfConquest.Client.UI
             var texture = CreateTexture(width, height);
             // Steps hue across the strip, e.g. width 128 gives 1/128 per column; the last column
             // is 127/128, just short of wrapping back to red.
-            float interval = 1.0F / (float) width;
+            float interval = 1.0F / width;
 
             for (int x = 0; x < width; ++x)
             {
@@ -165,8 +165,8 @@ namespace SongsOfConquest.Client.UI
         {
             if (texture == null) texture = CreateTexture(width, height);
 
-            float widthInterval = 1.0F / (float) width;
-            float heightInterval = 1.0F / (float) height;
+            float widthInterval = 1.0F / width;
+            float heightInterval = 1.0F / height;
 
             for (int x = 0; x < width; ++x)
             {

@@ -222,7 +222,7 @@ namespace SongsOfConquest.Client.UI
 			IFontDefinition font = GetFontDefinition(out IFontManifest manifest);
 
 			this.font = font.Font as TMP_FontAsset;
-			fontSize = (int)font.Size;
+			fontSize = font.Size;
 			characterSpacing = font.CharacterSpacing;
 			lineSpacing = _overrideFontSpacing.AsNullable() ?? font.LineSpacing;
 			fontSharedMaterial = font.GetFontMaterial(_fontStyle);
@@ -593,7 +593,7 @@ namespace SongsOfConquest.Client.UI
 			_latestFontManifest = manifest;
 
 			this.font = font.Font as TMP_FontAsset;
-			fontSize = (int)font.Size;
+			fontSize = font.Size;
 			characterSpacing = font.CharacterSpacing;
 			lineSpacing = _overrideFontSpacing.AsNullable() ?? font.LineSpacing;
 			fontSharedMaterial = font.GetFontMaterial(_fontStyle);

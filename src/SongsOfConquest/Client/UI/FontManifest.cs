@@ -170,7 +170,7 @@ namespace SongsOfConquest.Client.UI
 
             // A font definition whose own DefaultColor is also zero still ends at the switch
             // fallback in GetColor, which is white.
-            color = (int)color == 0 ? fontDefinition.DefaultColor : color;
+            color = color == FontColor.Default ? fontDefinition.DefaultColor : color;
 
             return GetColor(color);
         }

@@ -216,8 +216,7 @@ namespace SongsOfConquest.Client.UI
         {
             if (status == TouchScreenKeyboard.Status.Done)
             {
-                var text = _inputField.text;
-                HandleInputFieldSubmit(text);
+                HandleInputFieldSubmit(_inputField.text);
             }
         }
 

@@ -52,10 +52,10 @@ namespace SongsOfConquest.TMP
             [Inject]
             public SkyBehavior(GameObject gameObject, ISkyRenderer skyRenderer, SkySettings settings, ICameraController cameraController, ParallaxSettings parallaxSettings)
             {
-                this._gameObject = gameObject;
-                this._skyRenderer = skyRenderer;
-                this._settings = settings;
-                this._cameraController = cameraController;
+                _gameObject = gameObject;
+                _skyRenderer = skyRenderer;
+                _settings = settings;
+                _cameraController = cameraController;
                 _parallaxSettings = parallaxSettings;
             }
 

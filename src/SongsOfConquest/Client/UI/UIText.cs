@@ -17,7 +17,7 @@ namespace SongsOfConquest.Client.UI
         {
             if (_text == null)
             {
-                _text = this.TryGet<Text>();
+                _text = TryGet<Text>();
             }
 
             return _text;
@@ -27,7 +27,7 @@ namespace SongsOfConquest.Client.UI
         {
             if (_textMeshPro == null)
             {
-                _textMeshPro = this.TryGet<UITextMesh>();
+                _textMeshPro = TryGet<UITextMesh>();
             }
 
             return _textMeshPro;

@@ -103,7 +103,7 @@ namespace SongsOfConquest.Client.UI
         {
             // The null check never fails: GetToggle dereferences the found toggle before
             // returning.
-            get => GetToggle()                                      != null && GetToggle().isOn;
+            get => GetToggle() != null && GetToggle().isOn;
             set
             {
                 var toggle = GetToggle();

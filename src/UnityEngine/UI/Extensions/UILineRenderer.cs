@@ -95,7 +95,7 @@ namespace UnityEngine.UI.Extensions
 
             // Fewer than two points draw nothing, and a single point never produces a closing
             // segment; a null array throws here.
-            if (this._points.Length <= 1)
+            if (_points.Length <= 1)
                 return;
 
             // Each adjacent pair becomes its own quad, so n points give n-1 quads, plus one more

@@ -4,27 +4,27 @@ namespace SongsOfConquest.Client.UI
 {
     public static class IUISelectableHolderExtensions
     {
-        public static void SetNavigation(this IUISelectableHolder obj, Navigation navigation)
+        public static void SetNavigation(this IUISelectableHolder holder, Navigation navigation)
         {
-            obj.GetSelectable().navigation = navigation;
+            holder.GetSelectable().navigation = navigation;
         }
         
-        public static void SetNavigationNone(this IUISelectableHolder obj)
+        public static void SetNavigationNone(this IUISelectableHolder holder)
         {
             // Mode None stops controller and keyboard navigation from leaving this control.
-            obj.GetSelectable().navigation = new Navigation { mode = Navigation.Mode.None };
+            holder.GetSelectable().navigation = new Navigation { mode = Navigation.Mode.None };
         }
         
-        public static void FocusOn(this IUISelectableHolder obj)
+        public static void FocusOn(this IUISelectableHolder holder)
         {
-            obj.GetSelectable().Select();
+            holder.GetSelectable().Select();
         }
 
         /// <summary>
         /// Explicit mode replaces the whole navigation, so any left and right links set before are
         /// lost; null neighbours give no move.
         /// </summary>
-        public static void SetVerticalNavigation(this IUISelectableHolder obj, IUISelectableHolder up, IUISelectableHolder down, bool wrapAround = false)
+        public static void SetVerticalNavigation(this IUISelectableHolder holder, IUISelectableHolder up, IUISelectableHolder down, bool wrapAround = false)
         {
             var navigation = new Navigation
             {
@@ -34,14 +34,14 @@ namespace SongsOfConquest.Client.UI
                 selectOnDown = down?.GetSelectable()
             };
             
-            obj.GetSelectable().navigation = navigation;
+            holder.GetSelectable().navigation = navigation;
         }
         
         /// <summary>
         /// Explicit mode replaces the whole navigation, so any up and down links set before are
         /// lost.
         /// </summary>
-        public static void SetHorizontalNavigation(this IUISelectableHolder obj, IUISelectableHolder left, IUISelectableHolder right, bool wrapAround = false)
+        public static void SetHorizontalNavigation(this IUISelectableHolder holder, IUISelectableHolder left, IUISelectableHolder right, bool wrapAround = false)
         {
             var navigation = new Navigation
             {
@@ -51,7 +51,7 @@ namespace SongsOfConquest.Client.UI
                 selectOnRight = right?.GetSelectable()
             };
             
-            obj.GetSelectable().navigation = navigation;
+            holder.GetSelectable().navigation = navigation;
         }
     }
 

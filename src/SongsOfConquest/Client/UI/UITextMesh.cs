@@ -816,8 +816,8 @@ namespace SongsOfConquest.Client.UI
 
 		public Vector2 LocalPosition
 		{
-			get => ((transform) as RectTransform).anchoredPosition;
-			set => ((transform) as RectTransform).anchoredPosition = value;
+			get => (transform as RectTransform).anchoredPosition;
+			set => (transform as RectTransform).anchoredPosition = value;
 		}
 
 		public IDetails GetDetails(Vector2 mousePosition)

@@ -312,8 +312,7 @@ namespace SongsOfConquest.Client.UI
 		{
 			// This only appends to the builder. Text refreshes through AppendNewLine's UpdateText
 			// call.
-			string outputText = (text + ": ").Bold() + " " + stats;
-			_stringBuilder.Append(outputText);
+			_stringBuilder.Append((text + ": ").Bold() + " " + stats);
 			AppendNewLine();
 		}
 

@@ -390,12 +390,11 @@ namespace SongsOfConquest.Client.UI
 		bool GetLocalMousePoint(Vector2 mousePosition, out Vector2 localPoint, out Vector2 relativePoint)
 		{
 			RectTransform rect = transform as RectTransform;
-			Vector2 point = new Vector2(mousePosition.x, mousePosition.y);
 
 			var camera = GetCanvas().worldCamera;
-			bool result = RectTransformUtility.RectangleContainsScreenPoint(rect, point, camera);
+			bool result = RectTransformUtility.RectangleContainsScreenPoint(rect, mousePosition, camera);
 
-			RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, point, camera, out localPoint);
+			RectTransformUtility.ScreenPointToLocalPointInRectangle(rect, mousePosition, camera, out localPoint);
 
 			// The local point is moved so that the rect's bottom-left corner is (0,0).
 			// relativePoint is then 0..1 across the rect; for example (50,25) in a 100x50 rect
@@ -412,11 +411,9 @@ namespace SongsOfConquest.Client.UI
 
 			RectTransform rect = transform as RectTransform;
 			Vector2 screen = Mouse.current.position.ReadValue();
-			Vector2 point = new Vector2(screen.x, screen.y);
 
 			var camera = GetCanvas().worldCamera;
-			bool result = RectTransformUtility.RectangleContainsScreenPoint(rect, point, camera);
-			return result;
+			return RectTransformUtility.RectangleContainsScreenPoint(rect, screen, camera);
 		}
 		public void FillParent()
 		{

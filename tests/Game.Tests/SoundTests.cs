@@ -94,7 +94,7 @@ namespace Game.Tests
                 var sound = host.Resolve<ISoundManager>();
                 var unit = new GameObject("Unit");
                 sound.SetSwitch("Footsteps", "Grass", unit);
-                sound.SetRTCPValue("Speed", 2f, unit);
+                sound.SetRTPCValue("Speed", 2f, unit);
                 sound.SetState("Weather", "Rain");
 
                 Assert.NotNull(unit.GetComponent<AkGameObj>());

@@ -17,15 +17,15 @@ namespace Fennelia.Sound
         void SetCategoryVolume(WWiseSoundCategory category, float volume);
 
         /// <summary>
-        /// Sets a custom RTCP value. You should probably only use this for testing and debugging.
+        /// Sets a custom RTPC value. You should probably only use this for testing and debugging.
         /// </summary>
-        void SetRTCPValue(string key, float rtcpValue);
+        void SetRTPCValue(string key, float rtpcValue);
 
         /// <summary>
         /// Overload that scopes the RTPC value to a single game object instead of setting it
         /// globally.
         /// </summary>
-        void SetRTCPValue(string key, float rtcpValue, GameObject gameobject);
+        void SetRTPCValue(string key, float rtpcValue, GameObject gameObject);
 
         /// <summary>
         /// Posts an audio event to the sound manager.

@@ -7,6 +7,6 @@ namespace Fennelia.Sound
         /// <summary>
         /// Looks up a bank by its numeric id.
         /// </summary>
-        Bank GetBank(ushort Id);
+        Bank GetBank(ushort id);
     }
 }

@@ -37,12 +37,12 @@ namespace Fennelia.Sound
     {
       // Only categories with a saved value are pushed to the engine, so the rest keep the engine's
       // defaults.
-      foreach (WWiseSoundCategory x in (WWiseSoundCategory[]) Enum.GetValues(typeof(WWiseSoundCategory)))
+      foreach (WWiseSoundCategory category in (WWiseSoundCategory[]) Enum.GetValues(typeof(WWiseSoundCategory)))
       {
-        string key = GetCategoryKey(x);
+        string key = GetCategoryKey(category);
         if (_playerPrefs.HasKey(key))
         {
-          SetCategoryVolume(x, _playerPrefs.GetFloat(key));
+          SetCategoryVolume(category, _playerPrefs.GetFloat(key));
         }
       }
 
@@ -76,27 +76,27 @@ namespace Fennelia.Sound
     {
       // This value is passed by reference to the engine as the value type. A null game object asks
       // for the global value.
-      int i = 1;
-      AkSoundEngine.GetRTPCValue(category.ToString(), null, 0, out float rtcpValue, ref i);
-      return rtcpValue;
+      int valueType = 1;
+      AkSoundEngine.GetRTPCValue(category.ToString(), null, 0, out float rtpcValue, ref valueType);
+      return rtpcValue;
     }
 
     public void SetCategoryVolume(WWiseSoundCategory category, float volume)
     {
-      SetRTCPValue(category.ToString(), volume);
+      SetRTPCValue(category.ToString(), volume);
       // Every change is saved, so Initialize restores it on the next start.
       _playerPrefs.SetFloat(GetCategoryKey(category), volume);
     }
 
-    public void SetRTCPValue(string key, float rtcpValue)
+    public void SetRTPCValue(string key, float rtpcValue)
     {
-      AkSoundEngine.SetRTPCValue(key, rtcpValue);
+      AkSoundEngine.SetRTPCValue(key, rtpcValue);
     }
 
-    public void SetRTCPValue(string key, float rtcpValue, GameObject gameObject)
+    public void SetRTPCValue(string key, float rtpcValue, GameObject gameObject)
     {
       CheckAndRegisterGameObject(gameObject);
-      AkSoundEngine.SetRTPCValue(key, rtcpValue, gameObject);
+      AkSoundEngine.SetRTPCValue(key, rtpcValue, gameObject);
     }
 
     public IEventController PostEvent(string key, GameObject gameObject)

@@ -36,10 +36,10 @@ namespace Fennelia.Sound
 
     public IWwiseGameObject GetGameObject()
     {
-      WwiseGameObject controller = _pool.Spawn();
-      controller.transform.SetParent(_parent.transform);
-      _activeGameObjects.Add(controller);
-      return controller;
+      WwiseGameObject wwiseGameObject = _pool.Spawn();
+      wwiseGameObject.transform.SetParent(_parent.transform);
+      _activeGameObjects.Add(wwiseGameObject);
+      return wwiseGameObject;
     }
 
     public void LateTick()

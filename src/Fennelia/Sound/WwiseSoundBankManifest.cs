@@ -11,14 +11,14 @@ namespace Fennelia.Sound
     /// The id is the sound bank type's value. Single throws if there is no definition, or more than
     /// one, with that id.
     /// </summary>
-    public AK.Wwise.Bank GetBank(ushort Id)
+    public AK.Wwise.Bank GetBank(ushort id)
     {
-      return GetDefinition(Id).Bank;
+      return GetDefinition(id).Bank;
     }
 
-    private WwiseSoundBankDefinition GetDefinition(ushort Id)
+    private WwiseSoundBankDefinition GetDefinition(ushort id)
     {
-      return _objects.Single(x => { return x.Id == Id; });
+      return _objects.Single(x => { return x.Id == id; });
     }
 
     protected override string StripNameForEnum(string enumName)

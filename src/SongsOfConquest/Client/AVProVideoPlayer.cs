@@ -105,7 +105,7 @@ namespace SongsOfConquest.Client
         /// </summary>
         public string CurrentSubtitleTextKey => _mediaPlayer.Subtitles.GetSubtitleText();
 
-        private void OnMediaPlayerEvent(MediaPlayer mp, MediaPlayerEvent.EventType et, ErrorCode errorCode)
+        private void OnMediaPlayerEvent(MediaPlayer mediaPlayer, MediaPlayerEvent.EventType eventType, ErrorCode errorCode)
         {
             // Events after Stop are ignored.
             if (!_isActive)
@@ -120,11 +120,11 @@ namespace SongsOfConquest.Client
                     error = VideoError.LoadFailed;
                     break;
                 case ErrorCode.None:
-                    if (et == MediaPlayerEvent.EventType.Started)
+                    if (eventType == MediaPlayerEvent.EventType.Started)
                     {
                         _eventHandler?.Invoke(this, VideoEventType.StartedPlaying, VideoError.None);
                     }
-                    else if (et == MediaPlayerEvent.EventType.FinishedPlaying)
+                    else if (eventType == MediaPlayerEvent.EventType.FinishedPlaying)
                     {
                         // Finishing stops as Stop does, so a later Stop or Play sends no second stop.
                         Stop();

@@ -119,10 +119,10 @@ namespace SongsOfConquest.Client
             // notify cached listener
             if (_eventHandler != null)
             {
-                var temp = _eventHandler;
+                var capturedHandler = _eventHandler;
                 // set to null before calling in case this creates a reference back to us.
                 _eventHandler = null;
-                temp?.Invoke(this, VideoEventType.StoppedPlaying, VideoError.None);
+                capturedHandler?.Invoke(this, VideoEventType.StoppedPlaying, VideoError.None);
             }
         }
 
@@ -225,7 +225,7 @@ namespace SongsOfConquest.Client
             // The list is pre-sized for four lines per entry.
             var entries = new List<SubtitleEntry>(lines.Length / 4);
 
-            var lineParser = ParserState.ParseID;
+            var parserState = ParserState.ParseID;
             var i = 0;
             try
             {
@@ -233,10 +233,10 @@ namespace SongsOfConquest.Client
                 var startTime = 0.0;
                 var endTime = 0.0;
                 string localizationKey = null;
-                for (; i < lines.Length || (i == lines.Length && lineParser == ParserState.ParseSeparatorLine); i++)
+                for (; i < lines.Length || (i == lines.Length && parserState == ParserState.ParseSeparatorLine); i++)
                 {
                     var line = i < lines.Length ? lines[i] : string.Empty;
-                    switch (lineParser)
+                    switch (parserState)
                     {
                         case ParserState.ParseID:
                             id = int.Parse(line);
@@ -258,18 +258,18 @@ namespace SongsOfConquest.Client
                             entries.Add(new SubtitleEntry(id, startTime, endTime, localizationKey));
                             break;
                         default:
-                            throw new InvalidEnumArgumentException("state", (int)lineParser, typeof(ParserState));
+                            throw new InvalidEnumArgumentException("state", (int)parserState, typeof(ParserState));
                     }
                     // The state advances after every line, including the separator, so the parser
                     // goes back to expecting an ID.
-                    lineParser = EnumUtility<ParserState>.Next(lineParser);
+                    parserState = EnumUtility<ParserState>.Next(parserState);
                 }
             }
             catch (Exception e)
             {
                 // Any failure is rethrown with the file, the 1-based line number and what that
                 // state expected.
-                throw new SRTParseException(lineParser, filePath, i + 1, e);
+                throw new SRTParseException(parserState, filePath, i + 1, e);
             }
 
             return entries.ToArray();

@@ -32,9 +32,9 @@ namespace SongsOfConquest.Client.InputManagement
 
     public override bool Equals(object obj)
     {
-      if (obj is not ActionReference ai)
+      if (obj is not ActionReference other)
         return false;
-      return Equals(ai);
+      return Equals(other);
     }
 
     /// <summary>

@@ -969,15 +969,15 @@ namespace SongsOfConquest.Client.InputManagement
 			if (inputWasEnabled)
 				inputAction.Disable();
 
-			// This holds a binding index, not a mask. It defaults to 0 when the action has no
-			// keyboard composite part named "binding".
-			int targetMask = 0;
+			// The target binding index defaults to 0 when the action has no keyboard composite
+			// part named "binding".
+			int targetBindingIndex = 0;
 			for (int i = 0; i < inputAction.bindings.Count; i++)
 			{
 				InputBinding binding = inputAction.bindings[i];
 				if (binding.isPartOfComposite && binding.name == "binding" && binding.path.Contains("Keyboard"))
 				{
-					targetMask = i;
+					targetBindingIndex = i;
 					break;
 				}
 			}
@@ -985,7 +985,7 @@ namespace SongsOfConquest.Client.InputManagement
 			inputAction
 				.PerformInteractiveRebinding()
 				.WithControlsHavingToMatchPath("Keyboard")
-				.WithTargetBinding(targetMask)
+				.WithTargetBinding(targetBindingIndex)
 				.OnComplete(operation =>
 				{
 					if (inputWasEnabled)

@@ -304,11 +304,10 @@ namespace Fennelia.Sound
              AkWwiseInitializationSettings.Instance.RenderDuringFocusLoss;
       set
       {
-        bool enabled = value;
         // The two engine flags are kept opposite, and the getter reports true only when both match
         // the enabled state.
-        AkWwiseInitializationSettings.Instance.SuspendAudioDuringFocusLoss = !enabled;
-        AkWwiseInitializationSettings.Instance.RenderDuringFocusLoss = enabled;
+        AkWwiseInitializationSettings.Instance.SuspendAudioDuringFocusLoss = !value;
+        AkWwiseInitializationSettings.Instance.RenderDuringFocusLoss = value;
       }
     }
 

@@ -18,7 +18,7 @@ namespace Fennelia.Sound
 
     private WwiseSoundBankDefinition GetDefinition(ushort id)
     {
-      return _objects.Single(x => { return x.Id == id; });
+      return _objects.Single(x => x.Id == id);
     }
 
     protected override string StripNameForEnum(string enumName)

@@ -26,7 +26,7 @@ namespace SongsOfConquest.Client
         [UnityEngine.Scripting.Preserve]
         public UnityVideoPlayer(RawImage outputImage)
         {
-            this._outputImage = outputImage;
+            _outputImage = outputImage;
 
             // The player lives on its own persistent object so a scene change does not destroy it
             // mid-cutscene; Dispose destroys it.

@@ -222,8 +222,7 @@ namespace SongsOfConquest.Client.InputManagement
 
     public void AddInputCallback(InputLevel level, IInputTickableCallback callback)
     {
-      var calls = _tickCallbacks[level];
-      calls.Add(callback);
+      _tickCallbacks[level].Add(callback);
     }
 
     public void RegisterAsButtonPoller(object poller, InputLevel level)
@@ -460,8 +459,7 @@ namespace SongsOfConquest.Client.InputManagement
     {
       // The active scene is passed as both the old and new scene so the categories for the
       // starting scene are set. Scene loads before Initialize would otherwise be missed.
-      this.HandleSceneChanged
-        (SceneManager.GetActiveScene(), SceneManager.GetActiveScene());
+      HandleSceneChanged(SceneManager.GetActiveScene(), SceneManager.GetActiveScene());
     }
 
     public virtual void Dispose()

@@ -36,6 +36,6 @@ namespace SongsOfConquest.Client.InputManagement
       _callbackAction.Invoke();
     }
 
-    public override string ToString() => $"Key {_phase} {_reference.ToString()} => {_callbackAction.Method.Name}";
+    public override string ToString() => $"Key {_phase} {_reference} => {_callbackAction.Method.Name}";
   }
 }

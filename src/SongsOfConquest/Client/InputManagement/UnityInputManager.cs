@@ -744,7 +744,7 @@ namespace SongsOfConquest.Client.InputManagement
 					if (inputAction == null)
 						return false;
 
-					buttonName = inputAction?.GetBindingDisplayString();
+					buttonName = inputAction.GetBindingDisplayString();
 
 					// The fallbacks run in order: the display string first, then composite
 					// keyboard parts joined with " + " (for example "LeftCtrl + S"), then plain
@@ -1029,12 +1029,10 @@ namespace SongsOfConquest.Client.InputManagement
 		{
 			// Only button actions outside the Gamepad, Trailer and Camera maps are offered for
 			// rebinding.
-			var allControllableActions = _actions
+			return _actions
 				.Where(a => a.type == InputActionType.Button && a.actionMap.name != "Gamepad" && a.actionMap.name != "Trailer" && a.actionMap.name != "Camera")
 				.Select(a => ContainerFromAction(a))
 				.ToList();
-
-			return allControllableActions;
 		}
 
 		private static BindingContainer ContainerFromAction(InputAction action)

@@ -557,7 +557,7 @@ namespace SongsOfConquest.Client.InputManagement
 			string nextControlScheme;
 			if (_platformInformation.Platform == Platform.Switch)
 			{
-				nextControlScheme = "GamepadSwitch";
+				nextControlScheme = ControlScheme.GamepadSwitch;
 			}
 			else
 			{
@@ -565,7 +565,7 @@ namespace SongsOfConquest.Client.InputManagement
 				bool isSwitch = gamepadType is GamepadType.SwitchNPad or GamepadType.SwitchProController;
 				// Switch controllers use the Switch scheme on any platform. Other pads use the
 				// Steam Deck scheme on Steam Deck, and the plain Gamepad scheme everywhere else.
-				nextControlScheme = isSwitch ? "GamepadSwitch" : _platformInformation.Platform == Platform.SteamDeck ? "GamepadSteamDeck" : "Gamepad";
+				nextControlScheme = isSwitch ? ControlScheme.GamepadSwitch : _platformInformation.Platform == Platform.SteamDeck ? ControlScheme.GamepadSteamDeck : ControlScheme.Gamepad;
 			}
 
 			_inputUser
@@ -606,7 +606,7 @@ namespace SongsOfConquest.Client.InputManagement
 				Selectable.SetSelectedVisualsEnabled(false);
 				InputSystem.settings.shortcutKeysConsumeInput = true;
 				
-				_inputUser.ActivateControlScheme("KeyboardMouse").AndPairRemainingDevices();
+				_inputUser.ActivateControlScheme(ControlScheme.KeyboardMouse).AndPairRemainingDevices();
 			}
 
 			InvokeOnControlsChanged();

@@ -83,7 +83,7 @@ namespace SongsOfConquest.Client.InputManagement.Screen
             if (_isActive)
             {
                 // Panning starts once the pointer is more than 5 pixels from that start point.
-                if (StartDelta.magnitude > 5)
+                if (StartDelta.magnitude > ScreenInputConstants.MIN_DIST_FOR_PAN)
                 {
                     _isPanning = true;
                 }

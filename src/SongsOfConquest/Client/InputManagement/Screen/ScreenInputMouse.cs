@@ -50,7 +50,7 @@ namespace SongsOfConquest.Client.InputManagement.Screen
             _position = position;
 
             var isOverUI = _screenRaycaster.IsOverUI(_position);
-            var wasActive = false;
+            var isAnyActive = false;
             for (var i = 0; i < _inputs.Length; i++)
             {
                 // Runs before _isPanning is updated below, so each button sees the pan flag from
@@ -59,18 +59,18 @@ namespace SongsOfConquest.Client.InputManagement.Screen
 
                 if (_inputs[i].IsActive)
                 {
-                    wasActive = true;
+                    isAnyActive = true;
                 }
             }
             
             // _isActive is true while any button is down. The start point is taken when the first
             // button goes down, and panning stays latched until all buttons are released.
-            var becomeActive = !_isActive && wasActive;
-            var becameInactive = _isActive && !wasActive;
+            var becameActive = !_isActive && isAnyActive;
+            var becameInactive = _isActive && !isAnyActive;
 
-            _isActive = wasActive;
+            _isActive = isAnyActive;
 
-            if (becomeActive)
+            if (becameActive)
             {
                 _startPosition = _position;
             }

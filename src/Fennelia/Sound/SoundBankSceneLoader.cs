@@ -61,7 +61,7 @@ namespace Fennelia.Sound
                 tasks.Add(_loader.LoadBankAsync(_settings.BanksToLoad[i]));
             }
 
-            // With no banks configured this depends on how WaitMultiple handles an empty list.
+            // With no banks configured, WaitMultiple completes the task at once.
             Async.WaitMultiple(tasks, () => { loadingTask.Complete(); });
         }
 

@@ -27,11 +27,11 @@ namespace SongsOfConquest.SocialPlatforms
         UniTask SetOffNetworkPlayerCount(int offNetworkPlayerCount, CancellationToken cancellationToken);
 
         /// <summary>
-        /// Leaves the session that matches connectString. LeaveCurrenSession leaves whatever
+        /// Leaves the session that matches connectString. LeaveCurrentSession leaves whatever
         /// session is current.
         /// </summary>
         UniTask LeaveSession(string connectString, CancellationToken cancellationToken);
 
-        UniTask LeaveCurrenSession(CancellationToken cancellationToken);
+        UniTask LeaveCurrentSession(CancellationToken cancellationToken);
     }
 }

@@ -36,7 +36,7 @@ namespace SongsOfConquest.SocialPlatforms
             return UniTask.CompletedTask;
         }
 
-        public UniTask LeaveCurrenSession(CancellationToken cancellationToken)
+        public UniTask LeaveCurrentSession(CancellationToken cancellationToken)
         {
             return UniTask.CompletedTask;
         }

@@ -146,10 +146,10 @@ namespace SongsOfConquest.SocialPlatforms
             }
             
             // Fire-and-forget, so failures are only logged and never reach the caller.
-            DelayCompletionTillIntialized(achievementName, token.Token).Forget();
+            DelayCompletionTillInitialized(achievementName, token.Token).Forget();
         }
 
-        private async UniTaskVoid DelayCompletionTillIntialized(AchievementName achievementName, CancellationToken cancellationToken)
+        private async UniTaskVoid DelayCompletionTillInitialized(AchievementName achievementName, CancellationToken cancellationToken)
         {
             // Cancellation here, whether from timeout or disposal, throws outside the try below
             // and is not logged by it.
@@ -208,10 +208,10 @@ namespace SongsOfConquest.SocialPlatforms
                 token = CancellationTokenSource.CreateLinkedTokenSource(waitOnInitializationToken.Token, _ctsOnDispose.Token);
             }
             
-            DelaySetProgressTillIntialized(achievementName, progress, token.Token).Forget();
+            DelaySetProgressTillInitialized(achievementName, progress, token.Token).Forget();
         }
         
-        private async UniTaskVoid DelaySetProgressTillIntialized(AchievementName achievementName, int progress, CancellationToken cancellationToken)
+        private async UniTaskVoid DelaySetProgressTillInitialized(AchievementName achievementName, int progress, CancellationToken cancellationToken)
         {
             await UniTask.WaitUntil(() => _achievementManager.Initialized, PlayerLoopTiming.TimeUpdate, cancellationToken);
 

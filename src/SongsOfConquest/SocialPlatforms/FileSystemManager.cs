@@ -41,8 +41,8 @@ namespace SongsOfConquest.SocialPlatforms {
         /// Bytes are decoded with the same encoding that Write uses, so text round-trips.
         /// </summary>
         Async<string> IFileUtility.LoadContents(string path) => Async.FromUniTask<string>(async () => {
-            var pathAsBytes = await _fileSystemManager.LoadBytes(ResolvePathOrThrow(path), _ctsOnDispose.Token);
-            return _fileEncoding.GetString(pathAsBytes);
+            var bytes = await _fileSystemManager.LoadBytes(ResolvePathOrThrow(path), _ctsOnDispose.Token);
+            return _fileEncoding.GetString(bytes);
         });
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace SongsOfConquest.SocialPlatforms
 				{
 					// More than one '=' means the argument carries a whole connect string, e.g.
 					// "--lbId=--lbId=abc --region=eu", so it is parsed in full and returned at once.
-					case not null when (arg.StartsWith("--lbId=") && arg.Count(f => f == '=') > 1):
+					case not null when (arg.StartsWith("--lbId=") && arg.Count(c => c == '=') > 1):
 					{
 						return ParseFromConnectString(arg, log);
 					}

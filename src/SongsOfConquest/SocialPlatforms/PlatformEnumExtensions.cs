@@ -7,6 +7,6 @@ namespace SongsOfConquest.SocialPlatforms
         /// 31 up do not fit an int mask.
         /// </summary>
         public static bool Includes(this PlatformMask mask, Platform platform) => (mask & (PlatformMask)(1 << (int)platform)) != 0;
-        public static bool Includes(this StandaloneVendorMask mask, StandaloneVendor platform) => (mask & (StandaloneVendorMask)(1 << (int)platform)) != 0;
+        public static bool Includes(this StandaloneVendorMask mask, StandaloneVendor vendor) => (mask & (StandaloneVendorMask)(1 << (int)vendor)) != 0;
     }
 }

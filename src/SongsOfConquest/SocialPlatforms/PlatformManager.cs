@@ -137,16 +137,16 @@ namespace SongsOfConquest.SocialPlatforms
 
             // Normally only disposal cancels the wait. Before initialization, a 120-second limit
             // is linked in so a stalled initializer cannot hold the wait forever.
-            var token = _ctsOnDispose;
+            var cts = _ctsOnDispose;
             if (!_achievementManager.Initialized)
             {
-                var waitOnInitializationToken = new CancellationTokenSource();
-                waitOnInitializationToken.CancelAfterSlim(TimeSpan.FromSeconds(120));
-                token = CancellationTokenSource.CreateLinkedTokenSource(waitOnInitializationToken.Token, _ctsOnDispose.Token);
+                var waitOnInitializationCts = new CancellationTokenSource();
+                waitOnInitializationCts.CancelAfterSlim(TimeSpan.FromSeconds(120));
+                cts = CancellationTokenSource.CreateLinkedTokenSource(waitOnInitializationCts.Token, _ctsOnDispose.Token);
             }
             
             // Fire-and-forget, so failures are only logged and never reach the caller.
-            DelayCompletionTillInitialized(achievementName, token.Token).Forget();
+            DelayCompletionTillInitialized(achievementName, cts.Token).Forget();
         }
 
         private async UniTaskVoid DelayCompletionTillInitialized(AchievementName achievementName, CancellationToken cancellationToken)
@@ -200,15 +200,15 @@ namespace SongsOfConquest.SocialPlatforms
                 return;
 
             // Uses the same waiting and timeout rules as Complete.
-            var token = _ctsOnDispose;
+            var cts = _ctsOnDispose;
             if (!_achievementManager.Initialized)
             {
-                var waitOnInitializationToken = new CancellationTokenSource();
-                waitOnInitializationToken.CancelAfterSlim(TimeSpan.FromSeconds(120));
-                token = CancellationTokenSource.CreateLinkedTokenSource(waitOnInitializationToken.Token, _ctsOnDispose.Token);
+                var waitOnInitializationCts = new CancellationTokenSource();
+                waitOnInitializationCts.CancelAfterSlim(TimeSpan.FromSeconds(120));
+                cts = CancellationTokenSource.CreateLinkedTokenSource(waitOnInitializationCts.Token, _ctsOnDispose.Token);
             }
             
-            DelaySetProgressTillInitialized(achievementName, progress, token.Token).Forget();
+            DelaySetProgressTillInitialized(achievementName, progress, cts.Token).Forget();
         }
         
         private async UniTaskVoid DelaySetProgressTillInitialized(AchievementName achievementName, int progress, CancellationToken cancellationToken)

@@ -36,7 +36,7 @@ namespace SongsOfConquest.SocialPlatforms
 
             _localizationHandler = GlobalLocalizationVariables.LocalizationHandler;
             // The subscription is made only here, and Dispose undoes it.
-            _localizationHandler.OnLanguageChanged += OnHandlerLanguageChanged;;
+            _localizationHandler.OnLanguageChanged += OnHandlerLanguageChanged;
             Initialized = true;
         }
 

@@ -179,7 +179,7 @@ namespace SongsOfConquest.SocialPlatforms
                 return 0;
             
             var readKey = EnumUtility<AchievementName>.GetName(achievementName);
-            return this._achievementManager.GetProgress(new AchievementKey(readKey),
+            return _achievementManager.GetProgress(new AchievementKey(readKey),
                 NativeLocalUserKey.PrimaryUser);
         }
 
@@ -191,7 +191,7 @@ namespace SongsOfConquest.SocialPlatforms
             var readKey = EnumUtility<AchievementName>.GetName(achievementName);
             // This throws a NullReferenceException if the key has no definition. The constructor
             // check covers only enum names.
-            return this._achievementManager.GetAchievement(new AchievementKey(readKey)).MaxProgress;
+            return _achievementManager.GetAchievement(new AchievementKey(readKey)).MaxProgress;
         }
 
         public void SetProgress(AchievementName achievementName, int progress)

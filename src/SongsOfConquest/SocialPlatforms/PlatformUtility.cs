@@ -99,7 +99,7 @@ namespace SongsOfConquest.SocialPlatforms
 				{
 					try
 					{
-						displayName = await this._socialManager.GetName(networkID, cancellationToken);
+						displayName = await _socialManager.GetName(networkID, cancellationToken);
 					}
 					catch (Exception e)
 					{
@@ -219,7 +219,7 @@ namespace SongsOfConquest.SocialPlatforms
 
 		public bool CanPlayWithUnrestrictedContent() => _platformInformation.CanPlayWithUnrestrictedContent();
 
-		public bool CanPlayWithConsoles() => !StandaloneVendorMask.Fallback.Includes(this._platformInformation.StandaloneVendor);
+		public bool CanPlayWithConsoles() => !StandaloneVendorMask.Fallback.Includes(_platformInformation.StandaloneVendor);
 
 		public char GetCurrentPlatformIdentifier()
 		{

@@ -49,8 +49,7 @@ namespace SongsOfConquest.SocialPlatforms
                 _isOpen = true;
                 _inputManager.RegisterAsButtonPoller(this, InputLevel.OperatingSystem);
                 _selectionLayerStack.Push(_selectionLayer);
-                string text = await _platformManager.ShowVirtualKeyboard(arguments, cancellationToken);
-                return text;
+                return await _platformManager.ShowVirtualKeyboard(arguments, cancellationToken);
             }
             finally
             {

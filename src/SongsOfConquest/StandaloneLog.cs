@@ -38,18 +38,18 @@ namespace SongsOfConquest
 
             // This hook is attached even when setup failed; messages it routes to Log then fail
             // inside Log's own catch and are dropped.
-            Bitwave.Logger.InterceptHandler += HandleCalvirenLog;
+            Bitwave.Logger.InterceptHandler += HandleBitwaveLog;
         }
 
         /// <summary>
-        /// Route all calviren loop messages to log files of appropriate categories. Note that this will route
+        /// Route all Bitwave loop messages to log files of appropriate categories. Note that this will route
         /// ALL log messages to either the Default (unhandled) or More specific channel.
         ///
-        /// This will include any 3rd party libraries that we use that use calviren: presenece, systems, cli, loop, replays...
+        /// This will include any 3rd party libraries that we use that use Bitwave: presence, systems, cli, loop, replays...
         ///
         /// any new subsystem will automatically have their messages routed here by domain name.
         /// </summary>
-        private void HandleCalvirenLog(LogLevel level, string msg, string domain, UnityEngine.Object ctx, out bool squelch)
+        private void HandleBitwaveLog(LogLevel level, string msg, string domain, UnityEngine.Object ctx, out bool squelch)
         {
             squelch = true;
 
@@ -329,7 +329,7 @@ namespace SongsOfConquest
         {
             try
             {
-                Bitwave.Logger.InterceptHandler -= HandleCalvirenLog;
+                Bitwave.Logger.InterceptHandler -= HandleBitwaveLog;
                 UnityEngine.Application.logMessageReceived -= HandleUnityLog;
             }
             catch (Exception)

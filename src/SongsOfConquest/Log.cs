@@ -18,7 +18,7 @@ namespace SongsOfConquest
                 // Assigning a listener replays queued entries into it in order; assigning null
                 // leaves them queued.
                 _onLog = value;
-                TriggerUnlistedEntries();
+                TriggerUnlistenedEntries();
             }
         }
         /// <summary>
@@ -88,7 +88,7 @@ namespace SongsOfConquest
             OnClear?.Invoke();
         }
 
-        private static void TriggerUnlistedEntries()
+        private static void TriggerUnlistenedEntries()
         {
             if (_onLog == null)
             {

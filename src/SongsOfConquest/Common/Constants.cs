@@ -289,7 +289,7 @@ namespace SongsOfConquest.Common
         {
             public const int CUSTOM_ARMY_CREATION_GOLD_AVAILABLE = 30000;
             public const int CUSTOM_ARMY_CREATION_GLIMMER_WEAVE_AVAILABLE = 10;
-            public const int CUSTOM_ARMY_CREATION_CELEASTIAL_ORE_AVAILABLE = 10;
+            public const int CUSTOM_ARMY_CREATION_CELESTIAL_ORE_AVAILABLE = 10;
             public const int CUSTOM_ARMY_CREATION_ANCIENT_AMBER_AVAILABLE = 10;
             public const string PLAYER_ARMY_DEFINITIONS_FOLDER_NAME = "CustomArmies";
             public const string PLAYER_ARMY_DEFINITION_FILE_ENDING = "army";

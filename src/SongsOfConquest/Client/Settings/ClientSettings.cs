@@ -330,7 +330,7 @@ namespace SongsOfConquest.Client.Settings
             }
         }
 
-        public virtual bool EdgePannig
+        public virtual bool EdgePanning
         {
             get => _playerPrefs.GetInt("enableEdgePanning", 0) == 1;
             set

@@ -57,7 +57,7 @@ namespace SongsOfConquest.Client.Settings
         bool CameraFollowAllyCommanders { get; set; }
         bool AutoSelectBuildSite { get; set; }
         bool BattleSlowmotionExit { get; set; }
-        bool EdgePannig { get; set; }
+        bool EdgePanning { get; set; }
         bool AutoequipStrongerArtifacts { get; set; }
 
         bool UseAdventureMusicInLevelEditor { get; set;}

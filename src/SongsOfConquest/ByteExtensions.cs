@@ -9,10 +9,10 @@ namespace SongsOfConquest {
         /// </summary>
         public static IList<byte[]> SplitIntoChunks(this byte[] toSplit, int chunkSize) {
             int bytesCount = toSplit.Length;
-            int result = (int) Math.Ceiling((float) bytesCount / chunkSize);
-            var output = new List<byte[]>(result);
+            int chunkCount = (int) Math.Ceiling((float) bytesCount / chunkSize);
+            var output = new List<byte[]>(chunkCount);
             int remainingLength = bytesCount;
-            for (int chunkIndex = 0; chunkIndex < result; chunkIndex++) {
+            for (int chunkIndex = 0; chunkIndex < chunkCount; chunkIndex++) {
                 int toCopy = Math.Min(remainingLength, chunkSize);
                 // Every earlier chunk was full, so each chunk starts at a multiple of chunkSize.
                 int toOffset = chunkSize * chunkIndex;

@@ -185,9 +185,9 @@ namespace SongsOfConquest
         /// If the method is missing, nothing happens. Exceptions thrown by the method are not
         /// caught.
         /// </summary>
-        public static void TryInvokeMethod(object containerValue, MethodInfo[] _methods, string methodName)
+        public static void TryInvokeMethod(object containerValue, MethodInfo[] methods, string methodName)
         {
-            var method = _methods.FirstOrDefault(x => x.Name == methodName);
+            var method = methods.FirstOrDefault(x => x.Name == methodName);
             if (method == null)
             {
                 return;

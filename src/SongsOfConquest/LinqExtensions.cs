@@ -49,11 +49,11 @@ namespace SongsOfConquest
                 return;
             }
 
-            var array = new List<T>(list);
-            array.Sort(comparison);
+            var sorted = new List<T>(list);
+            sorted.Sort(comparison);
             for (var i = 0; i < list.Count; i++)
             {
-                list[i] = array[i];
+                list[i] = sorted[i];
             }
         }
         

@@ -165,9 +165,9 @@ namespace SongsOfConquest
             yield return new WaitForEndOfFrame();
             UpdateLog();
         }
-        private void SetBadge(int num)
+        private void SetBadge(int count)
         {
-            _badgeCount = num;
+            _badgeCount = count;
             _updateBadge = true;
         }
         /// <summary>

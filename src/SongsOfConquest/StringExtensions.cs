@@ -35,10 +35,10 @@ namespace SongsOfConquest
             int length = totalLength;
             for (int i = 0; i < numChunks; i++)
             {
-                int cl = Mathf.Min(length, chunkSize);
+                int chunkLength = Mathf.Min(length, chunkSize);
                 int start = chunkSize * i;
-                chunks[i] = toSplit.Substring(start, cl);
-                length -= cl;
+                chunks[i] = toSplit.Substring(start, chunkLength);
+                length -= chunkLength;
             }
             return chunks;
         }

@@ -10,6 +10,6 @@ namespace SongsOfConquest.Modding
         Async Reload();
         void DisableMods();
         void EnableMods();
-        void ChangeAllowedModsStatus(AllowedMods newMod);
+        void ChangeAllowedModsStatus(AllowedMods allowedMods);
     }
 }

@@ -51,10 +51,10 @@ namespace SongsOfConquest.Modding
             ChangeAllowedModsStatus(AllowedMods.All);
         }
 
-        public void ChangeAllowedModsStatus(AllowedMods newMod)
+        public void ChangeAllowedModsStatus(AllowedMods allowedMods)
         {
-            _log.Info($"Setting allowed mod status to {newMod}", LogCategory.Default);
-            OnModsStatusChanged.SafeInvoke(newMod);
+            _log.Info($"Setting allowed mod status to {allowedMods}", LogCategory.Default);
+            OnModsStatusChanged.SafeInvoke(allowedMods);
         }
     }
 }

@@ -247,8 +247,7 @@ namespace SongsOfConquest
                 return true;
             string id = category.ToString();
             bool defaultValue = category == Log.Category.Gameplay;
-            bool isEnabled = GetBoolValue(id, defaultValue);
-            return isEnabled;
+            return GetBoolValue(id, defaultValue);
         }
         private Color GetCategoryColor(Log.Category category)
         {

@@ -29,9 +29,9 @@ namespace SongsOfConquest.Client
 
         public CommandWaiter(ClientCommandProcessor commandProcessor, IAsyncTaskProcessor taskProcessor, ITime time)
         {
-            this._commandProcessor = commandProcessor ?? throw new ArgumentNullException(nameof(commandProcessor));
-            this._taskProcessor = taskProcessor;
-            this._time = time;
+            _commandProcessor = commandProcessor ?? throw new ArgumentNullException(nameof(commandProcessor));
+            _taskProcessor = taskProcessor;
+            _time = time;
         }
 
         public void Tick()
@@ -54,7 +54,7 @@ namespace SongsOfConquest.Client
             // OnBeginWait fires only when the set goes from empty to non-empty. OnWaitQueueEmpty
             // fires when the last waiter completes or times out.
             var shouldBegin = _waitObjects.Count == 0;
-            this._waitObjects.Add(waiter);
+            _waitObjects.Add(waiter);
             if (shouldBegin)
             {
                 OnBeginWait.SafeInvoke();

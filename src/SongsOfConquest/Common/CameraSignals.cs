@@ -30,7 +30,7 @@ namespace SongsOfConquest.Common
         
         public Async MoveToPosition(Vector3 position, bool forced)
         {
-            this.OnMoveToPosition?.Invoke(position, forced);
+            OnMoveToPosition?.Invoke(position, forced);
             // A second move issued before the position is reached returns the same handle, so
             // earlier awaiters finish on whichever move reports completion first.
             return _positionReachedAsync ?? (_positionReachedAsync = new Async());
@@ -38,7 +38,7 @@ namespace SongsOfConquest.Common
 
         public void SnapToPosition(Vector3 position)
         {
-            this.OnSnapToPosition?.Invoke(position);
+            OnSnapToPosition?.Invoke(position);
         }
 
         public void FadeToBlack(FadeDirection direction, float duration, string cameraIdentifier)

@@ -319,7 +319,7 @@ namespace SongsOfConquest.Common.Localization
             }
 
             try {
-                translation = Smart.Format(this._currentCultureInfo, translation, parameters);
+                translation = Smart.Format(_currentCultureInfo, translation, parameters);
             } catch (Exception ex) {
                 Debug.LogWarning("Failed to format language value with key:" + key + ". value:" + translation +
                                  ". Error:" + ex.Message);

@@ -72,6 +72,6 @@ namespace SongsOfConquest.Common.Localization
             }
         }
 
-        public System.Globalization.DateTimeFormatInfo DateFormat { get { return this.GetCultureInfo().DateTimeFormat; } }
+        public System.Globalization.DateTimeFormatInfo DateFormat { get { return GetCultureInfo().DateTimeFormat; } }
     }
 }

@@ -101,9 +101,9 @@ namespace SongsOfConquest.Client.Settings
         {
             get
             {
-                // Stored as an int; the default 1 is cast to the enum, and any stored int is cast
-                // without a range check.
-                return (BattleGamepadTileSpeed)_preferences.GetInt("gamepad_battle_tile_speed", 1);
+                // Stored as an int; the default is Normal, and any stored int is cast without a
+                // range check.
+                return (BattleGamepadTileSpeed)_preferences.GetInt("gamepad_battle_tile_speed", (int)BattleGamepadTileSpeed.Normal);
             }
             set
             {

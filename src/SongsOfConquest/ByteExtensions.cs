@@ -16,9 +16,9 @@ namespace SongsOfConquest {
                 int toCopy = Math.Min(remainingLength, chunkSize);
                 // Every earlier chunk was full, so each chunk starts at a multiple of chunkSize.
                 int toOffset = chunkSize * chunkIndex;
-                var outputAsArray = new byte[toCopy];
-                Array.Copy(toSplit, toOffset, outputAsArray, 0, toCopy);
-                output.Add(outputAsArray);
+                var chunk = new byte[toCopy];
+                Array.Copy(toSplit, toOffset, chunk, 0, toCopy);
+                output.Add(chunk);
                 remainingLength -= toCopy;
             }
 

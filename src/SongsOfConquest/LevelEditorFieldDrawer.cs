@@ -42,7 +42,7 @@ namespace SongsOfConquest
         public static List<LevelEditorFieldDrawer> GetFor(IClientSettings clientSettings, object obj, bool requireLevelEditorAttribute = true)
         {
             var list = new List<LevelEditorFieldDrawer>();
-            ExtractFieldsRecursive(list, obj, requireLevelEditorAttribute, clientSettings);
+            ExtractFields(list, obj, requireLevelEditorAttribute, clientSettings);
             return list;
         }
 
@@ -50,7 +50,7 @@ namespace SongsOfConquest
         /// Lists the public and non-public instance fields of obj's type, without going into nested
         /// objects.
         /// </summary>
-        static void ExtractFieldsRecursive(List<LevelEditorFieldDrawer> list, object obj, bool requireLevelEditorAttribute, IClientSettings clientSettings)
+        static void ExtractFields(List<LevelEditorFieldDrawer> list, object obj, bool requireLevelEditorAttribute, IClientSettings clientSettings)
         {
             var t = obj.GetType();
             var fields = t.GetFields(System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic);
